@@ -1,0 +1,9 @@
+namespace OBREREN.Mobile.ViewModels
+{
+    public class ViewModelLocator
+    {
+        public ViewModelLocator()
+        {
+        }
+    }
+}
