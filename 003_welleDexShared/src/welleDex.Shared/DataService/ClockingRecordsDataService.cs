@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using welleDex.Shared.Common;
-using welleDex.Shared.Exceptions;
 using welleDex.Shared.Interfaces;
 using welleDex.Shared.Model;
 using Parse;

@@ -19,7 +19,7 @@ namespace welleDex.Shared.DataService
             var attendanceData = new AttendanceRecordsDataService();
 
             //WE PULL BACK ALL EMPLOYEE'S EVEN THE INACTIVE ONES - THIS MEANS WE TAKE INTO ACCOUNT ALL CLOCKINGS IN THE SYSTEM WHICH MEANS WE DONT HAVE TO DO AN EMPLOYEE REF LOOKUP
-            var employees = (await employeeService.GetAllEmployees(config: config, permission: PermissionsModule.TimeSheets, trackUsage: false)).ToList();
+            var employees = (await employeeService.GetAllEmployees(config: config, module: PermissionsModule.TimeSheets)).ToList();
 
             // Give the progress bar a chance show before running
             updateMessageHandlerHandler?.SendUpdate(employees.Count, 0);
@@ -34,7 +34,7 @@ namespace welleDex.Shared.DataService
                 //Lets make sure we ignore any clock in groups
                 config.FilterByGroups = null;
                 config.FilterByMustHaveGroups = null;
-                var allRecords = (await attendanceData.GetAllRecords(config: config, trackUsage: false)).ToList();
+                var allRecords = (await attendanceData.GetAllRecords(config: config)).ToList();
 
                 var groupedByBuAndWorkScheduleAndRatesCode = allRecords.GroupBy(p => new { p.BusinessUnitName, p.WorkScheduleName, p.RatesCodeName }).Select(grp => grp.ToList()).ToList();
 

@@ -6,7 +6,6 @@ using Parse;
 using System.Linq;
 using welleDex.Shared.Model;
 using System.Timers;
-using welleDex.Shared.Helper;
 using welleDex.Shared.Model;
 
 namespace welleDex.Shared.Model

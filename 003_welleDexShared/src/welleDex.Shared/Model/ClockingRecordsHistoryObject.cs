@@ -1,0 +1,9 @@
+using Parse;
+
+namespace welleDex.Shared.Model
+{
+    [ParseClassName("ClockingRecordsHistory")]
+    public class ClockingRecordsHistoryObject : ParseObject
+    {
+    }
+}

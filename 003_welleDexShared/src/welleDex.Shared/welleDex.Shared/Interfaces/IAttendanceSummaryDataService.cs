@@ -1,0 +1,12 @@
+using welleDex.Shared.DataService;
+using welleDex.Shared.Model;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace welleDex.Shared.Interfaces
+{
+    public interface IAttendanceSummaryDataService
+    {
+        Task<List<AttendanceSummaryObject>> GetAllRecords(ViewQuerySelectionObject config, IDataServiceUpdateMessageHandler updateMessageHandlerHandler = null);
+    }
+}

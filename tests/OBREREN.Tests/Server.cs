@@ -1,0 +1,23 @@
+using System;
+using Parse;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace OBREREN.Tests
+{
+    // the seeded server that server/start.sh runs (see README)
+    public static class Server
+    {
+        public const string Manager = "manager", ManagerPassword = "manager123";
+        public const string Disabled = "disabled", DisabledPassword = "disabled123";
+
+        static Server()
+        {
+            ParseClient.Initialize(Environment.GetEnvironmentVariable("PARSE_APP_ID") ?? "OBREREN",
+                Environment.GetEnvironmentVariable("PARSE_SERVER_URL") ?? "http://localhost:61337/parse");
+        }
+
+        public static void Use() { }
+    }
+}
