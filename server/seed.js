@@ -2,7 +2,7 @@
 // then loads one company (CO1 "Demo Farms") with users, permissions, employees and records dated relative
 // to today (D0, local time). Uses the Parse JS SDK that ships with parse-server and the master key.
 // Users: manager/manager123 (full rights on North + South Farm), disabled/disabled123 (ProfileEnabled false),
-// admin/admin123 (IsSpecialUser, §5.1 U2).
+// admin/admin123 (IsSpecialUser, §5.1 U2). A second company, Legacy Orchards (licence off), serves the library-only calls.
 const Parse = require('parse/node');
 
 const env = process.env;
@@ -63,6 +63,14 @@ async function main() {
   }]);
   CO1.set({ BusinessUnits: [BU_N, BU_S, BU_P], LicenseCounts: LC1 });
   await CO1.save(null, MK);
+  // A second company, licence off, that only the library calls see (company lists, other-company lookups).
+  const [CO2] = await make('ClientCompany', [{
+    CompanyName: 'Legacy Orchards', ModuleStudents: false, ModuleTimeAndAttendance: true, ModuleActivities: false,
+    LicenseEnabled: false,
+  }]);
+  const [BU_X] = await make('BusinessUnits', [{ BaseClientCompany: CO2, BUName: 'Legacy Orchard', Archived: false }]);
+  CO2.set('BusinessUnits', [BU_X]);
+  await CO2.save(null, MK);
 
   const U1 = await user('manager', 'manager123');
   const U2 = await user('disabled', 'disabled123');
@@ -126,18 +134,22 @@ async function main() {
   ]);
   EM0.set('Manager', EM0);
   await EM0.save(null, MK);
+  // Active but not enrolled yet (BiometricData false), in the other company so the dashboards do not count him.
+  const [E9] = await make('Employee', [emp('E009', 'Ruan', 'Pretorius', BU_X, RC_H, WS_STD, {
+    BaseClientCompany: CO2, Gender: 'M', BiometricData: false, Groups: [],
+  })]);
 
   // ---- user details and permissions ----
   const ud = (u, ProfileName, extra) => ({
     UserId: u.id, ProfileLogin: u.get('username'), ProfileName, ProfileEmail: u.get('email'), ProfileEnabled: true,
     IsSpecialUser: false, BaseClientCompany: CO1, ImpersonatedCompany: CO1, AllowedClientCompanies: [CO1],
     LinkedEmployee: EM0, AllowedBusinessUnits: [BU_N, BU_S], AlertsBusinessUnits: [BU_N, BU_S],
-    EscalationsBusinessUnits: [BU_N, BU_S], PushClients: [], Notifications: [], CompanyPermissions: [],
+    EscalationsBusinessUnits: [BU_N, BU_S], Notifications: [], CompanyPermissions: [],
     BusinessUnitPermissions: [], DashboardWorkforceFilterEnabled: true, MobileNumber: '+27000000001',
     Level1Access: 123456789, ...extra,
   });
   const [UD1, UD2, UD3] = await make('UserDetails', [
-    ud(U1, 'Mia Manager', {}),
+    ud(U1, 'Mia Manager', { AllowedClientCompanies: [CO1, CO2] }),
     ud(U2, 'Dirk Disabled', { ProfileEnabled: false, AllowedBusinessUnits: [BU_N], MobileNumber: '+27000000002', Level1Access: 0 }),
     ud(U3, 'Ada Admin', { IsSpecialUser: true, AllowedBusinessUnits: [BU_N, BU_S, BU_P], MobileNumber: '+27000000003', Level1Access: 0 }),
   ]);
@@ -152,7 +164,20 @@ async function main() {
     User: UD1, Company: CO1, BusinessUnit, ...buLevels,
     LevelSub2: true, LevelSub3: true, LevelSub4: 3, LevelSub5: true, LevelSub6: 'Alerts and Escalations',
   })));
-  UD1.set({ CompanyPermissions: [UCP1], BusinessUnitPermissions: [UBP_N, UBP_S] });
+  // In the other company the manager only enrols biometrics and reads alerts.
+  const [UBP_X] = await make('UserDetailsBusinessUnitPermissions', [{
+    User: UD1, Company: CO2, BusinessUnit: BU_X, LevelB2: 'Update', LevelSub1: 'Read', LevelSub2: false, LevelSub3: false,
+    LevelSub4: 3, LevelSub5: false, LevelSub6: 'Alerts Only',
+  }]);
+  const [PC1] = await make('PushClients', [{
+    Provider: 'OneSignal', DeviceId: 'seed-device', PushToken: 'seed-token', UserId: UD1.id, UserDetails: UD1,
+    BaseClientCompany: CO1, LastSeenDate: at(-1, 7, 45),
+  }]);
+  await make('UserLoginHistory', [-2, -1].map(day => ({
+    BaseClientCompany: CO1, LoginUser: U1, UserId: U1.id, LoginUserDetails: UD1, LoginDateTime: at(day, 7, 45),
+    DeviceName: 'Seed phone', DeviceType: 'Android (11)', AppVersion: '1.0 (1)',
+  })));
+  UD1.set({ CompanyPermissions: [UCP1], BusinessUnitPermissions: [UBP_N, UBP_S, UBP_X], PushClients: [PC1] });
   UD2.set({ CompanyPermissions: [UCP2] });
   await saveAll([UD1, UD2]);
 
@@ -227,6 +252,15 @@ async function main() {
     att(E1, -1, 'CLOCKING', '', at(-1, 8), null, [C5]),
     att(E4, -2, 'CLOCKING', '', at(-2, 8), at(-2, 17), [C6, C7]),
   ]);
+  // An attendance row whose start was never captured (GetAttendanceRecordsWithNoStartTime); no date filter finds it.
+  const A7 = att(E2, -3, 'MANUAL', '', null, null);
+  delete A7.StartDateTime;
+  await make('AttendanceRecords', [A7]);
+  await make('ClockingRecordsHistory', [{
+    ...C, ClockingRecord: C1, Employee: E1, BusinessUnit: BU_N, RatesCode: RC_H, WorkSchedule: WS_STD,
+    ScannedMode: 'CLOCK-ON', ScannedDateTime: at(0, 8), ModifiedByUser: U1, ModifiedByUserDetails: UD1,
+    Notes: 'Clock-on corrected from 08:00',
+  }]);
   C1.set('LinkedAttendance', A1); C2.set('LinkedAttendance', A1);
   C5.set('LinkedAttendance', A5); C6.set('LinkedAttendance', A6); C7.set('LinkedAttendance', A6);
   await saveAll([C1, C2, C5, C6, C7]);
@@ -245,6 +279,10 @@ async function main() {
     ...C, BusinessUnit: BU_S, Employee: E7, RatesCode: RC_H, LeaveCategory: 'ANNUAL', StartDate: at(0),
     EndDate: at(0, 23, 59, 59), LeaveDays: 1, LeaveAvailableBefore: 16, LeaveBalance: 15, Status: 'PROCESSED',
     LeaveDates: [at(0)], AttendanceRecords: [A4], FlaggedIod: false, Notes: '',
+  }, {
+    ...C, BusinessUnit: BU_N, Employee: E2, RatesCode: RC_H, LeaveCategory: 'FAMILY', StartDate: at(7),
+    EndDate: at(7, 23, 59, 59), LeaveDays: 1, LeaveAvailableBefore: 3, LeaveBalance: 2, Status: 'PENDING',
+    LeaveDates: [at(7)], AttendanceRecords: [], FlaggedIod: false, Notes: 'Requested',
   }]);
 
   // ---- 5.4 job cards ----
@@ -296,6 +334,7 @@ async function main() {
     tk(1004, 'RESOLVED', -3, BU_N, E1, 'INCOMPLETE SHIFT', 'HIGH', A5, { ResolutionCode: 1, ResolutionDescription: 'Resolved', SolutionNote: 'Fixed' }),
     tk(1005, 'OPEN', -1, BU_P, E8, 'INCOMPLETE SHIFT', 'HIGH', null),
   ]);
+  await make('Tickets', [tk(1006, 'SUPPORT TO ACTION', -2, BU_X, E9, 'NO BIOMETRICS', 'LOW', null, { BaseClientCompany: CO2 })]);
   const [N1, N2] = await make('TicketsNotes', [
     { Ticket: T1, Note: 'Employee did not clock off', CreatedByUserDetails: UD1 },
     { Ticket: T2, Note: 'Employee arrived late', CreatedByUserDetails: UD1 },
@@ -341,6 +380,10 @@ async function main() {
     JobToExecute: 'AlertsJob', Name: 'Daily alerts', JobGroup: 'ALERTS', CronSchedule: '0 6 * * *', JobEnabled: true,
     ActionOnCompany: CO1, ActionOnUser: UD1, ActionOnBusinessUnits: [BU_N], SendToUsers: [UD1], SendMethod: 'PUSH',
     SendPush: true, SendEmail: false, SendTelegram: false, JobTimeOut: 600, LastRunStatus: '', LastRunMessage: '',
+  }, {
+    JobToExecute: 'ReportsJob', Name: 'Weekly summary', JobGroup: 'REPORTS', CronSchedule: '0 7 * * 1', JobEnabled: false,
+    ActionOnCompany: CO1, ActionOnUser: UD1, ActionOnBusinessUnits: [BU_N, BU_S], SendToUsers: [UD1], SendMethod: 'EMAIL',
+    SendPush: false, SendEmail: true, SendTelegram: false, JobTimeOut: 600, LastRunStatus: '', LastRunMessage: '',
   }]);
   await make('ServerJobsProcessing', [{
     JobIdExecuting: 'job-1', JobClass: 'AlertsJob', JobGroup: 'ALERTS', JobNode: 'node-1', JobTimeStart: now,

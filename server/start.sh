@@ -2,10 +2,10 @@
 # Starts the OBREREN test backend: a private PostgreSQL cluster and Parse Server (loopback only),
 # applies the schema and (re)seeds the data. Safe to run again while running.
 # Usage: server/start.sh [--no-seed]
-# Env: PARSE_PORT (61337) PARSE_APP_ID (OBREREN) PARSE_MASTER_KEY (OBREREN-master) PG_PORT (55432)
+# Env: PARSE_PORT (61337) PARSE_APP_ID (OBREREN) PARSE_MASTER_KEY (OBREREN-master) PG_PORT (55432) SERVER_DATA (server/data)
 set -euo pipefail
 DIR="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
-DATA="$DIR/data"
+DATA="${SERVER_DATA:-$DIR/data}"; export SERVER_DATA="$DATA"
 export PARSE_PORT="${PARSE_PORT:-61337}" PARSE_APP_ID="${PARSE_APP_ID:-OBREREN}"
 export PARSE_MASTER_KEY="${PARSE_MASTER_KEY:-OBREREN-master}" PG_PORT="${PG_PORT:-55432}"
 export PARSE_SERVER_URL="http://127.0.0.1:$PARSE_PORT/parse"
@@ -36,6 +36,18 @@ if [ "$("${PSQL[@]}" -c "SELECT 1 FROM pg_database WHERE datname='parse'")" != "
   "${PSQL[@]}" -c "CREATE DATABASE parse"
 fi
 
+# 2b. Certificate for the https side of the port (127.0.0.1, localhost), made once and trusted by this machine
+#     (system store, which .NET on Linux reads); the subject names the port, so instances on other ports do not clash.
+if [ ! -f "$DATA/tls/cert.pem" ]; then
+  mkdir -p "$DATA/tls"
+  openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/O=OBREREN/CN=OBREREN Parse Server $PARSE_PORT" \
+    -addext "subjectAltName=IP:127.0.0.1,DNS:localhost" -keyout "$DATA/tls/key.pem" -out "$DATA/tls/cert.pem" 2>/dev/null
+fi
+TRUSTED="/usr/local/share/ca-certificates/obreren-parse-$PARSE_PORT.crt"
+if ! cmp -s "$DATA/tls/cert.pem" "$TRUSTED"; then
+  cp "$DATA/tls/cert.pem" "$TRUSTED" && update-ca-certificates >/dev/null 2>&1
+fi
+
 # 3. Parse Server in the background (unless ours is already running).
 health() { curl -sf "$PARSE_SERVER_URL/health" >/dev/null 2>&1; }
 if ! { [ -f "$DATA/parse.pid" ] && kill -0 "$(cat "$DATA/parse.pid")" 2>/dev/null; }; then
@@ -47,4 +59,4 @@ health || { echo "parse-server did not become healthy; see $DATA/parse.log" >&2;
 # 4. Schema, then seed (the seed wipes its classes first, so dates stay relative to today).
 node "$DIR/schema.js"
 if [ "$SEED" = 1 ]; then rm -f "$DATA/files/"*; node "$DIR/seed.js"; fi
-echo "Parse Server: $PARSE_SERVER_URL (app id $PARSE_APP_ID), PostgreSQL 127.0.0.1:$PG_PORT"
+echo "Parse Server: $PARSE_SERVER_URL (also https), app id $PARSE_APP_ID, PostgreSQL 127.0.0.1:$PG_PORT"

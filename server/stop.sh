@@ -2,7 +2,7 @@
 # Stops what start.sh started: Parse Server by its PID file, the private PostgreSQL cluster by pg_ctl.
 set -uo pipefail
 DIR="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
-DATA="$DIR/data"
+DATA="${SERVER_DATA:-$DIR/data}"; export SERVER_DATA="$DATA"
 
 if [ -f "$DATA/parse.pid" ]; then
   PID="$(cat "$DATA/parse.pid")"

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Threading.Tasks;
-using Parse;
 using welleDex.Shared.Common;
 using welleDex.Shared.DataService;
 using Xunit;
@@ -11,30 +10,23 @@ namespace OBREREN.Tests
     {
         public LibraryTests() => Server.Use();
 
-        private static async Task<bool> SignIn(string user, string password)
-        {
-            UserAccess.Instance.Logout();
-            return await UserAccess.Instance.PerformLoginAsync(user, password)
-                && await UserAccess.Instance.CheckUserValid(ParseUser.CurrentUser.ObjectId);
-        }
-
         [Fact]
         public async Task SignInAcceptsTheManagerAndRefusesDisabledProfilesAndWrongPasswords()
         {
-            Assert.True(await SignIn(Server.Manager, Server.ManagerPassword));
+            Assert.True(await Server.SignIn(Server.Manager, Server.ManagerPassword));
             Assert.True(UserAccess.Instance.LoggedIn);
 
-            Assert.False(await SignIn(Server.Disabled, Server.DisabledPassword));
+            Assert.False(await Server.SignIn(Server.Disabled, Server.DisabledPassword));
             Assert.True(UserAccess.Instance.AccountLocked);
 
-            Assert.False(await SignIn(Server.Manager, "wrong"));
+            Assert.False(await Server.SignIn(Server.Manager, "wrong"));
             Assert.False(UserAccess.Instance.LoggedIn);
         }
 
         [Fact]
         public async Task BusinessUnitsAreScopedByTheUsersPermissions()
         {
-            Assert.True(await SignIn(Server.Manager, Server.ManagerPassword));
+            Assert.True(await Server.SignIn(Server.Manager, Server.ManagerPassword));
 
             var units = await new BusinessUnitsDataService().GetAllBusinessUnits(new ViewQuerySelectionObject());
 

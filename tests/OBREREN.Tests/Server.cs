@@ -1,5 +1,7 @@
 using System;
+using System.Threading.Tasks;
 using Parse;
+using welleDex.Shared.Common;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -19,5 +21,13 @@ namespace OBREREN.Tests
         }
 
         public static void Use() { }
+
+        // signs in through UserAccess as the library's callers do
+        public static async Task<bool> SignIn(string user, string password)
+        {
+            UserAccess.Instance.Logout();
+            return await UserAccess.Instance.PerformLoginAsync(user, password)
+                && await UserAccess.Instance.CheckUserValid(ParseUser.CurrentUser.ObjectId);
+        }
     }
 }

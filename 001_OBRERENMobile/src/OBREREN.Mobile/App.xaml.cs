@@ -1,9 +1,11 @@
+using System;
 using OBREREN.Mobile.Views;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using OneSignalSDK.Xamarin;
 using OneSignalSDK.Xamarin.Core;
+using Parse;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -18,6 +20,10 @@ namespace OBREREN.Mobile
         public App()
         {
             InitializeComponent();
+
+            // the backend this app talks to: PARSE_APP_ID and PARSE_SERVER_URL, or the server on this machine
+            ParseClient.Initialize(Environment.GetEnvironmentVariable("PARSE_APP_ID") ?? "OBREREN",
+                Environment.GetEnvironmentVariable("PARSE_SERVER_URL") ?? "http://localhost:61337/parse");
 
             MainPage = new LoginPage();
 

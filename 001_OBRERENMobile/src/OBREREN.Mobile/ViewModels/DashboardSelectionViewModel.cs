@@ -159,6 +159,15 @@ namespace OBREREN.Mobile.ViewModels
                 },
                 new ViewListSelectionObject
                 {
+                    Title = "Employee Attendance Totals",
+                    Description = "View employees attendance totals and averages for period",
+                    Image = "attendance.png",
+                    Idx = 7,
+                    Route = "AttendanceTotalsPeriod",
+                    ItemEnabled = showEmployeeDashboard
+                },
+                new ViewListSelectionObject
+                {
                     Title = "Employee Clocking Dashboard",
                     Description = "View employees clocking for day summary",
                     Image = "clocking.png",

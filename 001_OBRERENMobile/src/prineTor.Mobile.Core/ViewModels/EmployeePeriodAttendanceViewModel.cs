@@ -1,5 +1,6 @@
 using OBREREN.Mobile.Views;
 using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -267,9 +268,12 @@ namespace OBREREN.Mobile.ViewModels
             }
         }
 
+        public RelayCommand RefreshCommand { get; set; }
+
         public EmployeePeriodAttendanceViewModel()
         {
             _attendanceDataService = new EmployeeMonthlyAttendanceDataService();
+            RefreshCommand = new RelayCommand(RefreshData, () => true);
 
             AttendanceRecords = new ObservableCollection<EmployeeMonthlyAttendanceObject>();
         }

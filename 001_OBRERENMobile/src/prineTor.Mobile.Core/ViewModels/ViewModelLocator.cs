@@ -5,5 +5,7 @@ namespace OBREREN.Mobile.ViewModels
         public ViewModelLocator()
         {
         }
+
+        public DeviceDashboardViewModel ViewModelDeviceDashboard => new DeviceDashboardViewModel();
     }
 }

@@ -10,7 +10,6 @@ using Xamarin.Essentials;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using OBREREN.Mobile.Views;
-using OBREREN.Mobile.Common;
 using welleDex.Shared.Model;
 using welleDex.Shared.Interfaces;
 using welleDex.Shared.DataService;

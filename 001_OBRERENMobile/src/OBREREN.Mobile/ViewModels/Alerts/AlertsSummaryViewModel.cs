@@ -11,7 +11,6 @@ using Microsoft.AppCenter.Crashes;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using OBREREN.Mobile.Views;
-using OBREREN.Mobile.Common;
 using welleDex.Shared.Model;
 using welleDex.Shared.Interfaces;
 using welleDex.Shared.DataService;
@@ -283,6 +282,7 @@ namespace OBREREN.Mobile.ViewModels
             RefreshCommand = new RelayCommand(ExecuteRefresh, CanExecuteRefresh);
             MessagingCenter.Subscribe<DashboardSelectPage>(this, "LOAD_ALERTS", sender => 
             {
+                RefreshData(new ViewQuerySelectionObject());
             });
         }
         #endregion

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 
 using Acr.UserDialogs;
 
-using OBREREN.Mobile.Services;
 
 using welleDex.Shared.Common;
 using welleDex.Shared.DataService;

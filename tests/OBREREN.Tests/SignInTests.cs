@@ -1,0 +1,84 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Parse;
+using welleDex.Shared.Common;
+using welleDex.Shared.DataService;
+using Xamarin.Forms;
+using Xunit;
+
+namespace OBREREN.Tests
+{
+    public class SignInTests
+    {
+        private const string Tabs = "Tabs: <View Data> | Alerts (3) | Profile | About";
+
+        [Fact]
+        public async Task SignInLandsOnTheFourTabsWritesPushClientAndHistoryAndIsRememberedOnTheNextStart()
+        {
+            var started = DateTime.UtcNow.AddSeconds(-5);
+            Assert.Contains(Tabs, Phone.SignIn());
+            Assert.Contains("Employee Attendance Dashboard", TextScreen.Render());
+
+            var service = new UserDetailsDataService();
+            var details = await service.GetUserDetailsForID(ParseUser.CurrentUser.ObjectId);
+            Assert.NotEmpty(details.PushClients);
+            // the history row is saved without waiting for it
+            bool written = false;
+            for (int i = 0; i < 50 && !written; i++, await Task.Delay(100))
+                written = (await service.GetLoginHistoryForUser(details)).Any(h => h.CreatedAt >= started);
+            Assert.True(written);
+
+            Phone.Start(keepSavedLogin: true);
+            Assert.Contains(Tabs, TextScreen.Render());
+        }
+
+        [Fact]
+        public void EmptyFieldsAreRefused()
+        {
+            Phone.Start();
+            TextScreen.Enter("usernameEntry", Server.Manager);
+            TextScreen.Tap("Login");
+            var screen = TextScreen.Render();
+            Assert.Contains("Login Failed", screen);
+            Assert.Contains("Please make sure all fields are filled in correctly", screen);
+        }
+
+        [Fact]
+        public void WrongPasswordsAndDisabledProfilesAreRefused()
+        {
+            var screen = Phone.SignIn(Server.Manager, "wrong");
+            Assert.Contains("Please recheck your credentials", screen);
+
+            screen = Phone.SignIn(Server.Disabled, Server.DisabledPassword);
+            Assert.Contains("Sign-In", screen);
+            Assert.Contains("There was a problem with your Account Profile!", screen);
+            Assert.DoesNotContain("Tabs:", screen);
+        }
+
+        [Fact]
+        public void TheFormsRulesTheAppRestsOn()
+        {
+            // MessagingCenter by sender type: DashboardSelectPage's LOAD_ALERTS fills the Alerts tab badge
+            Assert.Contains(Tabs, Phone.SignIn());
+
+            // Navigation handed to the view model before the page was pushed works after it
+            TextScreen.Tap("Employee Attendance Dashboard");
+            Assert.Contains("== Select Filters ==", TextScreen.Render());
+
+            // a TwoWay binding writes back: the switch turns the view model's flag off, which shows the unit list
+            Assert.DoesNotContain("North Farm", TextScreen.Render());
+            TextScreen.Toggle("All Your Business Units");
+            Assert.Contains("North Farm", TextScreen.Render());
+
+            // a command that cannot execute does nothing: Apply waits for a solution and a reason
+            TextScreen.Tab("Alerts");
+            TextScreen.Tap("North Farm");
+            TextScreen.Tap("1001");
+            TextScreen.Tap("Update with Solution");
+            Assert.Contains("[Apply] [disabled]", TextScreen.Render());
+            TextScreen.Tap("Apply");
+            Assert.Contains("== Alert Solution ==", TextScreen.Render());
+        }
+    }
+}
