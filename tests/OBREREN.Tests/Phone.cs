@@ -9,7 +9,7 @@ namespace OBREREN.Tests
     // the app on the text screen, started as the phone starts it
     public static class Phone
     {
-        private static readonly string Storage = Path.Combine(Path.GetTempPath(), "obreren-tests-securestorage.json");
+        private static readonly string Storage = Path.Combine(Path.GetTempPath(), $"obreren-tests-securestorage-{Environment.ProcessId}.json");
 
         static Phone()
         {
