@@ -180,6 +180,20 @@ async function main() {
   UD1.set({ CompanyPermissions: [UCP1], BusinessUnitPermissions: [UBP_N, UBP_S, UBP_X], PushClients: [PC1] });
   UD2.set({ CompanyPermissions: [UCP2] });
   await saveAll([UD1, UD2]);
+  // viewer/viewer123: a user of Legacy Orchards who may only view attendance there, so the other data views are
+  // disabled tiles (J02). Not in Demo Farms, so the user lists of Demo Farms stay as they are.
+  const U4 = await user('viewer', 'viewer123');
+  const [UD4] = await make('UserDetails', [ud(U4, 'Vera Viewer', {
+    BaseClientCompany: CO2, ImpersonatedCompany: CO2, AllowedClientCompanies: [CO2], LinkedEmployee: E9,
+    AllowedBusinessUnits: [BU_X], AlertsBusinessUnits: [], EscalationsBusinessUnits: [], MobileNumber: '+27000000004', Level1Access: 0,
+  })]);
+  const [UCP4] = await make('UserDetailsCompanyPermissions', [{ User: UD4, Company: CO2, RoleLevel: 1, Level11: false }]);
+  const [UBP4] = await make('UserDetailsBusinessUnitPermissions', [{
+    User: UD4, Company: CO2, BusinessUnit: BU_X, LevelA1: 'Read', LevelSub2: false, LevelSub3: false, LevelSub4: 3,
+    LevelSub5: false, LevelSub6: 'Alerts Only',
+  }]);
+  UD4.set({ CompanyPermissions: [UCP4], BusinessUnitPermissions: [UBP4] });
+  await UD4.save(null, MK);
 
   // ---- 5.4 job masters (activities are referenced by devices) ----
   const [JTYPE1] = await make('JobMastersTypes', [{ ...C, Name: 'Maintenance' }]);
@@ -228,6 +242,8 @@ async function main() {
     clk(E4, 'CLOCK-ON', at(-2, 8), DEV2),
     clk(E4, 'CLOCK-OFF', at(-2, 17), DEV2),
   ]);
+  // E004 ten days ago: outside the 7 days that the clocking history (J07) shows
+  await make('ClockingRecords', [clk(E4, 'CLOCK-ON', at(-10, 8), DEV2)]);
 
   // ---- attendance ----
   const att = (e, day, AttendanceType, LeaveType, start, end, ClockingRecords = []) => {
@@ -256,6 +272,8 @@ async function main() {
   const A7 = att(E2, -3, 'MANUAL', '', null, null);
   delete A7.StartDateTime;
   await make('AttendanceRecords', [A7]);
+  // A short day of E002 that only alert 1013 links to (the alerts tests convert it to leave, J16).
+  const [A8] = await make('AttendanceRecords', [att(E2, -4, 'MANUAL', '', at(-4, 8), at(-4, 9))]);
   await make('ClockingRecordsHistory', [{
     ...C, ClockingRecord: C1, Employee: E1, BusinessUnit: BU_N, RatesCode: RC_H, WorkSchedule: WS_STD,
     ScannedMode: 'CLOCK-ON', ScannedDateTime: at(0, 8), ModifiedByUser: U1, ModifiedByUserDetails: UD1,
@@ -343,6 +361,20 @@ async function main() {
   T1.set({ TicketNotes: [N1], TicketUpdates: [TU1] });
   T2.set({ TicketNotes: [N2] });
   await saveAll([T1, T2]);
+  // One alert for each write job of the alerts tests, read by no other test: 1011 gets a solution (J14, stays listed
+  // as DATA ADMIN TO ACTION), 1012 a new status (J15), 1013 is converted to leave (J16). Young: none escalates.
+  const [T11, T12, T13] = await make('Tickets', [
+    tk(1011, 'OPEN', -1, BU_S, E4, 'MISSED LUNCH CLOCKING', 'LOW', A6, { IssueDescription: 'No clock-in after lunch' }),
+    tk(1012, 'ACTION REQUIRED', -1, BU_N, E3, 'SICK NOTE MISSING', 'MEDIUM', A2, { IssueDescription: 'No sick note for the day' }),
+    tk(1013, 'OPEN', -2, BU_N, E2, 'SHORT SHIFT', 'MEDIUM', A8, { IssueDescription: 'Only one hour worked' }),
+  ]);
+  const alertNotes = await make('TicketsNotes', [
+    { Ticket: T11, Note: 'Please add the missing clocking', CreatedByUserDetails: UD1 },
+    { Ticket: T12, Note: 'Ask for the sick note', CreatedByUserDetails: UD1 },
+    { Ticket: T13, Note: 'Employee went home ill', CreatedByUserDetails: UD1 },
+  ]);
+  [T11, T12, T13].forEach((t, i) => t.set('TicketNotes', [alertNotes[i]]));
+  await saveAll([T11, T12, T13]);
 
   // ---- 5.6 library-only classes ----
   const file = async (name, text) => { const f = new Parse.File(name, { base64: Buffer.from(text).toString('base64') }, 'application/octet-stream'); await f.save(MK); return f; };

@@ -72,11 +72,14 @@ namespace Xamarin.Forms
             {
                 for (Element e = page; e != null; e = e.Parent)
                     if (e is NavigationPage n) return n;
-                throw new InvalidOperationException($"PushAsync/PopAsync need a NavigationPage: {page.GetType().Name} is not inside one.");
+                return null;
             }
 
-            public Task PushAsync(Page p) => Host().Push(p);
-            public Task<Page> PopAsync() => Host().Pop();
+            public Task PushAsync(Page p) => (Host() ?? throw new InvalidOperationException(
+                $"PushAsync needs a NavigationPage: {page.GetType().Name} is not inside one.")).Push(p);
+
+            // as in Forms, a page that is no longer in a navigation stack (e.g. popped) has nothing to pop
+            public Task<Page> PopAsync() => Host()?.Pop() ?? Task.FromResult<Page>(null);
         }
     }
 

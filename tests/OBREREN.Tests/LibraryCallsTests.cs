@@ -259,7 +259,7 @@ namespace OBREREN.Tests
             var numbers = new Func<IEnumerable<TicketObject>, int[]>(list => list.Select(t => t.TicketNumber).OrderBy(n => n).ToArray());
 
             var active = (await alerts.GetAllActiveAlerts(Query())).ToList();
-            Assert.Equal(new[] { 1001, 1002, 1003 }, numbers(active)); // 1004 resolved, 1005 in Packhouse
+            Assert.Equal(new[] { 1001, 1002, 1003, 1011, 1012, 1013 }, numbers(active)); // 1004 resolved, 1005 in Packhouse
             Assert.Empty(await alerts.GetAllActiveAlerts(Query(legacy)));
             var support = (await alerts.GetAllActiveAlerts(Query(legacy), includeSupport: true)).ToList();
             Assert.Equal(new[] { 1006 }, numbers(support));
@@ -268,7 +268,7 @@ namespace OBREREN.Tests
             var statuses = new List<string> { "OPEN", "RESOLVED" };
             Assert.Equal(new[] { 1001, 1004 }, numbers(await alerts.GetAlertsForSelection(Query(), statuses, new List<string> { "INCOMPLETE SHIFT" })));
             var permitted = await alerts.GetAlertsForSelectionForPermissions(Query(), null, null);
-            Assert.Equal(new[] { 1001, 1002, 1003, 1004 }, numbers(permitted));
+            Assert.Equal(new[] { 1001, 1002, 1003, 1004, 1011, 1012, 1013 }, numbers(permitted));
             Assert.Equal(1001, permitted.Single(t => t.FlaggedEscalation).TicketNumber); // open for 5 days, escalation age 3
             Assert.Equal(new[] { 1001 }, numbers(await alerts.GetAllActiveEscalations(Query(), 3)));
 

@@ -11,7 +11,7 @@ namespace OBREREN.Tests
 {
     public class SignInTests
     {
-        private const string Tabs = "Tabs: <View Data> | Alerts (3) | Profile | About";
+        private const string Tabs = "Tabs: <View Data> | Alerts (6) | Profile | About";
 
         [Fact]
         public async Task SignInLandsOnTheFourTabsWritesPushClientAndHistoryAndIsRememberedOnTheNextStart()

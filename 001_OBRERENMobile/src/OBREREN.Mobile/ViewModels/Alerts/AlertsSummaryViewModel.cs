@@ -264,6 +264,7 @@ namespace OBREREN.Mobile.ViewModels
         private async void DisplayAlertsList(AlertGroupObject selected)
         {
             await Navigation.PushAsync(new AlertsListPage(selected.Collection));
+            SelectedGroup = null;
         }
         #region Command
         public RelayCommand RefreshCommand { get; set; }
