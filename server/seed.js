@@ -2,7 +2,8 @@
 // then loads one company (CO1 "Demo Farms") with users, permissions, employees and records dated relative
 // to today (D0, local time). Uses the Parse JS SDK that ships with parse-server and the master key.
 // Users: manager/manager123 (full rights on North + South Farm), disabled/disabled123 (ProfileEnabled false),
-// admin/admin123 (IsSpecialUser, §5.1 U2). A second company, Legacy Orchards (licence off), serves the library-only calls.
+// admin/admin123 (IsSpecialUser, §5.1 U2). A second company, Legacy Orchards (licence off), serves the library-only calls;
+// viewer/viewer123 may only view attendance there.
 const Parse = require('parse/node');
 
 const env = process.env;
@@ -436,7 +437,7 @@ async function main() {
     ReportModule: 'ATTENDANCE', ReportName: 'DailyAttendance', ReportTitle: 'Daily attendance', ReportStatus: 'ACTIVE', XmlData: '',
   }]);
 
-  console.log(`seed: ${count} objects for D0=${ymd(now)} (company ${CO1.id}); users manager/manager123, disabled/disabled123, admin/admin123`);
+  console.log(`seed: ${count} objects for D0=${ymd(now)} (company ${CO1.id}); users manager/manager123, disabled/disabled123, admin/admin123, viewer/viewer123`);
 }
 
 main().catch(e => { console.error('seed failed:', e.message || e); process.exit(1); });

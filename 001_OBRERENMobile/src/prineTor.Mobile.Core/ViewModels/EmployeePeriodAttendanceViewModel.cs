@@ -163,6 +163,7 @@ namespace OBREREN.Mobile.ViewModels
             };
 
             await Navigation.PushAsync(new EmployeeAttendanceListPage(null, employee.EmployeeNumberWithFullName, true, desController));
+            SelectedAttendance = null;
         }
 
         private async void RefreshData()
