@@ -22,7 +22,6 @@ namespace Xamarin.Forms
         public static Color Accent { get; } = Rgb(0x33, 0x99, 0xFF, "Accent");
         public static readonly Color Transparent = new Color(1, 1, 1, 0, "Transparent");
         public static readonly Color White = Rgb(255, 255, 255, "White");
-        public static readonly Color Black = Rgb(0, 0, 0, "Black");
         public static readonly Color Gray = Rgb(128, 128, 128, "Gray");
         public static readonly Color LightGray = Rgb(211, 211, 211, "LightGray");
         public static readonly Color Red = Rgb(255, 0, 0, "Red");
