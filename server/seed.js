@@ -182,7 +182,7 @@ async function main() {
   UD2.set({ CompanyPermissions: [UCP2] });
   await saveAll([UD1, UD2]);
   // viewer/viewer123: a user of Legacy Orchards who may only view attendance there, so the other data views are
-  // disabled tiles (J02). Not in Demo Farms, so the user lists of Demo Farms stay as they are.
+  // disabled tiles (J02); the app shows no biometrics, which the viewer may read (L2). Not in Demo Farms, so the user lists of Demo Farms stay as they are.
   const U4 = await user('viewer', 'viewer123');
   const [UD4] = await make('UserDetails', [ud(U4, 'Vera Viewer', {
     BaseClientCompany: CO2, ImpersonatedCompany: CO2, AllowedClientCompanies: [CO2], LinkedEmployee: E9,
@@ -190,7 +190,7 @@ async function main() {
   })]);
   const [UCP4] = await make('UserDetailsCompanyPermissions', [{ User: UD4, Company: CO2, RoleLevel: 1, Level11: false }]);
   const [UBP4] = await make('UserDetailsBusinessUnitPermissions', [{
-    User: UD4, Company: CO2, BusinessUnit: BU_X, LevelA1: 'Read', LevelSub2: false, LevelSub3: false, LevelSub4: 3,
+    User: UD4, Company: CO2, BusinessUnit: BU_X, LevelA1: 'Read', LevelB2: 'Read', LevelSub2: false, LevelSub3: false, LevelSub4: 3,
     LevelSub5: false, LevelSub6: 'Alerts Only',
   }]);
   UD4.set({ CompanyPermissions: [UCP4], BusinessUnitPermissions: [UBP4] });
@@ -400,6 +400,12 @@ async function main() {
   }]);
   E1.set('BiometricRecords', [BIO1]);
   await E1.save(null, MK);
+  // Legacy Orchards' one enrolled employee: what its viewer, as an override user, reads of biometrics (L2).
+  const [E10] = await make('Employee', [emp('E010', 'Karin', 'Olivier', BU_X, RC_H, WS_STD, { BaseClientCompany: CO2, Groups: [] })]);
+  await make('Biometrics', [{
+    BaseClientCompany: CO2, EmployeeRef: 'E010', Employee: E10, HasLeftEye: true, HasRightEye: false, LeftEyeScore: 90,
+    BiometricRef: 'E010', Notes: '',
+  }]);
   await make('DeviceBioUpdates', [{
     ...C, BusinessUnit: BU_N, UpdateTargetType: 'DEVICE', UpdateType: 'ADD', UpdateObjectId: BIO1.id,
     UpdateTargetDevice: DEV1, Employee: E1,

@@ -57,6 +57,10 @@ namespace OBREREN.Tests
             var sipho = (await biometrics.GetBiometricsForEmployeeID("E001")).Single();
             Assert.Equal(("Sipho", "North Farm"), (sipho.Employee.FirstName, sipho.Employee.BusinessUnit.BUName));
             Assert.Equal(new[] { "E001" }, Sorted(await biometrics.GetAllEmployeesBiometrics(Query()), b => b.EmployeeRef));
+            // another program's call for the Legacy Orchards viewer reads that company's biometrics
+            var viewer = await new UserDetailsDataService().GetUserDetailsForTelegramNumber("+27000000004");
+            var forViewer = new ViewQuerySelectionObject { OverrideWithUser = viewer };
+            Assert.Equal(new[] { "E010" }, Sorted(await biometrics.GetAllEmployeesBiometrics(forViewer), b => b.EmployeeRef));
 
             // the server hands out an http URL; the download rewrites it to https and gets the uploaded bytes
             Assert.StartsWith("http://", sipho.LeftEyeTemplate.Url.ToString());
@@ -231,7 +235,8 @@ namespace OBREREN.Tests
             Assert.Equal(new[] { "E001", "E004", "E005" }, (await clockings.GetAllRecordsForCurrentManager(Query())).Select(c => c.ScannedId).Distinct().OrderBy(n => n));
             Assert.Equal(shift.ObjectId, (await attendance.GetAttendanceRecordsForClocking(clockOn.ObjectId)).Single().ObjectId);
             Assert.Equal(shift.ObjectId, (await clockings.GetAttendanceRecordsForClocking(clockOn.ObjectId)).Single().ObjectId);
-            Assert.Single(await clockings.GetRecordHistoryForId(clockOn.ObjectId));
+            var history = (await clockings.GetRecordHistoryForId(clockOn.ObjectId)).Single();
+            Assert.Equal((clockOn.ObjectId, "Sipho"), (history.ClockingRecord.ObjectId, history.Employee.FirstName));
 
             var summary = await new AttendanceSummaryDataService().GetAllRecords(Query());
             Assert.Equal(new[] { "E001", "E002", "E003", "E004", "E007" }, Sorted(summary, s => s.Employee.EmployeeNumber));

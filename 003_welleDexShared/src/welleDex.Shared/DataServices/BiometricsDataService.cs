@@ -139,11 +139,11 @@ namespace welleDex.Shared.DataService
             {
                 if (selUserDetails.ImpersonatedCompany != null)
                 {
-                    query = query.WhereEqualTo("BaseClientCompany", UserAccess.Instance.ImpersonatedCompany);
+                    query = query.WhereEqualTo("BaseClientCompany", selUserDetails.ImpersonatedCompany);
                 }
                 else if (selUserDetails.BaseClientCompany != null)
                 {
-                    query = query.WhereEqualTo("BaseClientCompany", UserAccess.Instance.UserClientCompany);
+                    query = query.WhereEqualTo("BaseClientCompany", selUserDetails.BaseClientCompany);
                 }
                 else
                 {
