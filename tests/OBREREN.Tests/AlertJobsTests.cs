@@ -66,7 +66,7 @@ namespace OBREREN.Tests
             Assert.Contains("No clock-off recorded", screen);
             Assert.Contains("Employee did not clock off", screen);
             Assert.Contains("[Update Status]", screen);
-            Assert.DoesNotContain("[Convert to Leave] [disabled]", screen);
+            Assert.Contains("[Convert to Leave]", screen.Split('\n')); // shown, and not disabled
         }
 
         [Fact]

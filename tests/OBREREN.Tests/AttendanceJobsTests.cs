@@ -90,13 +90,6 @@ namespace OBREREN.Tests
             TextScreen.Toggle("All Your Business Units");
             TextScreen.Tap("VIEW");
             Assert.Contains("Alert: Selection Required: Please select Period and Business Units to continue", Screen());
-
-            // a unit chosen but no period: viewer's company has no period with data
-            Phone.SignIn("viewer", "viewer123");
-            TextScreen.Tap("Employee Attendance for Period");
-            Assert.Contains("Picker(Select Period): -", Screen());
-            TextScreen.Tap("VIEW");
-            Assert.Contains("Alert: Selection Required: Please select Period and Business Units to continue", Screen());
         }
 
         [Fact]

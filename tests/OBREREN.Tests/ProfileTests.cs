@@ -20,7 +20,7 @@ namespace OBREREN.Tests
             Phone.SignIn("admin", "admin123");
             TextScreen.Tab("Profile");
             screen = TextScreen.Render();
-            Assert.Contains("True", screen);
+            Assert.Contains("Special User\nTrue", screen);
             Assert.Contains("- Packhouse", screen);
         }
 

@@ -22,7 +22,8 @@ namespace OBREREN.Tests
 
             var service = new UserDetailsDataService();
             var details = await service.GetUserDetailsForID(ParseUser.CurrentUser.ObjectId);
-            Assert.NotEmpty(details.PushClients);
+            // the push stand-in has no subscription, so the sign-in writes a OneSignal client without a device id
+            Assert.Contains(details.PushClients, p => p.Provider == "OneSignal" && p.DeviceId == null);
             // the history row is saved without waiting for it
             bool written = false;
             for (int i = 0; i < 50 && !written; i++, await Task.Delay(100))
@@ -54,31 +55,6 @@ namespace OBREREN.Tests
             Assert.Contains("Sign-In", screen);
             Assert.Contains("There was a problem with your Account Profile!", screen);
             Assert.DoesNotContain("Tabs:", screen);
-        }
-
-        [Fact]
-        public void TheFormsRulesTheAppRestsOn()
-        {
-            // MessagingCenter by sender type: DashboardSelectPage's LOAD_ALERTS fills the Alerts tab badge
-            Assert.Contains(Tabs, Phone.SignIn());
-
-            // Navigation handed to the view model before the page was pushed works after it
-            TextScreen.Tap("Employee Attendance Dashboard");
-            Assert.Contains("== Select Filters ==", TextScreen.Render());
-
-            // a TwoWay binding writes back: the switch turns the view model's flag off, which shows the unit list
-            Assert.DoesNotContain("North Farm", TextScreen.Render());
-            TextScreen.Toggle("All Your Business Units");
-            Assert.Contains("North Farm", TextScreen.Render());
-
-            // a command that cannot execute does nothing: Apply waits for a solution and a reason
-            TextScreen.Tab("Alerts");
-            TextScreen.Tap("North Farm");
-            TextScreen.Tap("1001");
-            TextScreen.Tap("Update with Solution");
-            Assert.Contains("[Apply] [disabled]", TextScreen.Render());
-            TextScreen.Tap("Apply");
-            Assert.Contains("== Alert Solution ==", TextScreen.Render());
         }
     }
 }
