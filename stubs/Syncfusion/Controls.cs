@@ -12,8 +12,8 @@ using Xamarin.Forms.Internals;
 namespace Syncfusion.SfChart.XForms
 {
     public enum ChartLegendOverflowMode { Wrap, Scroll }
-    public enum ChartColorPalette { None, Metro, Custom, Natural, Pineapple, TomotoSpectrum, RedChrome, PurpleChrome, BlueChrome, GreenChrome, Elite, SandyBeach, LightCandy }
-    public enum CircularSeriesDataMarkerPosition { Inside, Outside, OutsideExtended }
+    public enum ChartColorPalette { Custom, TomotoSpectrum }
+    public enum CircularSeriesDataMarkerPosition { Inside }
 
     public class ChartColorCollection : List<Color> { }
     public class ChartDataMarker : Element { }
@@ -74,7 +74,7 @@ namespace Syncfusion.SfChart.XForms
 
 namespace Syncfusion.XForms.TabView
 {
-    public enum TabDisplayMode { Default, Text, Image, ImageWithText, NoHeader }
+    public enum TabDisplayMode { Default, NoHeader }
 
     [ContentProperty(nameof(Content))]
     public class SfTabItem : Element

@@ -138,25 +138,22 @@ namespace Xamarin.Forms
     public abstract class BindingBase
     {
         public BindingMode Mode { get; set; }
-        public string StringFormat { get; set; }
     }
 
     public sealed class Binding : BindingBase
     {
         public Binding() { }
-        public Binding(string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null, object converterParameter = null, string stringFormat = null, object source = null)
-        { Path = path; Mode = mode; Converter = converter; ConverterParameter = converterParameter; StringFormat = stringFormat; Source = source; }
+        public Binding(string path, BindingMode mode = BindingMode.Default, IValueConverter converter = null, object source = null)
+        { Path = path; Mode = mode; Converter = converter; Source = source; }
         public string Path { get; set; }
         public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
         public object Source { get; set; }
 
         // Evaluates the path once against an object (used for ItemDisplayBinding, DataTrigger probes, tests).
         internal object Evaluate(object context)
         {
             var v = Binder.Walk(Source ?? context, Path, null);
-            if (Converter != null) v = Converter.Convert(v, typeof(object), ConverterParameter, CultureInfo.CurrentCulture);
-            if (StringFormat != null) v = string.Format(CultureInfo.CurrentCulture, StringFormat, v);
+            if (Converter != null) v = Converter.Convert(v, typeof(object), null, CultureInfo.CurrentCulture);
             return v;
         }
     }
@@ -227,9 +224,7 @@ namespace Xamarin.Forms
             var value = Binder.Walk(root, binding.Path, mode == BindingMode.OneTime ? null : (Action<object, string>)Subscribe);
             if (value == Binder.Fail) return;
             if (binding.Converter != null)
-                value = binding.Converter.Convert(value, property.ReturnType, binding.ConverterParameter, CultureInfo.CurrentCulture);
-            if (binding.StringFormat != null)
-                value = string.Format(CultureInfo.CurrentCulture, binding.StringFormat, value);
+                value = binding.Converter.Convert(value, property.ReturnType, null, CultureInfo.CurrentCulture);
             if (!Conv.TryTo(value, property.ReturnType, out value)) return;
             applying = true;
             try { target.SetValueCore(property, value, true); }
@@ -264,7 +259,7 @@ namespace Xamarin.Forms
             if (owner == null || prop == null || !prop.CanWrite || prop.GetSetMethod() == null) return;
             var value = target.GetValue(property);
             if (binding.Converter != null)
-                value = binding.Converter.ConvertBack(value, prop.PropertyType, binding.ConverterParameter, CultureInfo.CurrentCulture);
+                value = binding.Converter.ConvertBack(value, prop.PropertyType, null, CultureInfo.CurrentCulture);
             if (!Conv.TryTo(value, prop.PropertyType, out value)) return;
             if (Equals(prop.GetValue(owner), value)) return;
             prop.SetValue(owner, value);

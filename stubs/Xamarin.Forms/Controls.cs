@@ -1,5 +1,5 @@
 // Stand-in replacement for Xamarin.Forms: the controls the app's XAML uses (Label, Button, Entry, Editor, SearchBar,
-// Image, Picker, DatePicker, TimePicker, Switch, gestures, toolbar items, ListView, TableView and cells).
+// Image, Picker, DatePicker, TimePicker, gestures, toolbar items, ListView, TableView and cells).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -61,17 +61,12 @@ namespace Xamarin.Forms
         }
     }
 
-    public class TextChangedEventArgs : EventArgs
-    {
-        public TextChangedEventArgs(string oldTextValue, string newTextValue) { OldTextValue = oldTextValue; NewTextValue = newTextValue; }
-        public string OldTextValue { get; }
-        public string NewTextValue { get; }
-    }
+    public class TextChangedEventArgs : EventArgs { }
 
     public abstract class InputView : View
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(InputView), null, BindingMode.TwoWay,
-            (b, o, n) => ((InputView)b).TextChanged?.Invoke(b, new TextChangedEventArgs((string)o, (string)n)));
+            (b, o, n) => ((InputView)b).TextChanged?.Invoke(b, new TextChangedEventArgs()));
         public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string), typeof(InputView));
         public static readonly BindableProperty PlaceholderColorProperty = BindableProperty.Create(nameof(PlaceholderColor), typeof(Color), typeof(InputView), Color.Default);
         public static readonly BindableProperty TextColorProperty = BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(InputView), Color.Default);
@@ -157,12 +152,6 @@ namespace Xamarin.Forms
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
     }
 
-    public class Switch : View
-    {
-        public static readonly BindableProperty IsToggledProperty = BindableProperty.Create(nameof(IsToggled), typeof(bool), typeof(Switch), false, BindingMode.TwoWay);
-        public bool IsToggled { get => (bool)GetValue(IsToggledProperty); set => SetValue(IsToggledProperty, value); }
-    }
-
     public abstract class GestureRecognizer : Element { }
 
     public sealed class TapGestureRecognizer : GestureRecognizer
@@ -228,14 +217,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty OnProperty = BindableProperty.Create(nameof(On), typeof(bool), typeof(SwitchCell), false, BindingMode.TwoWay);
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public bool On { get => (bool)GetValue(OnProperty); set => SetValue(OnProperty, value); }
-    }
-
-    public class TextCell : Cell
-    {
-        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(TextCell));
-        public static readonly BindableProperty DetailProperty = BindableProperty.Create(nameof(Detail), typeof(string), typeof(TextCell));
-        public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
-        public string Detail { get => (string)GetValue(DetailProperty); set => SetValue(DetailProperty, value); }
     }
 
     // In Forms TableRoot/TableSection are collections themselves; here they hold their items in a content property.

@@ -150,9 +150,7 @@ namespace Xamarin.Forms
         public static readonly BindableProperty RowProperty = BindableProperty.CreateAttached("Row", typeof(int), typeof(Grid), 0);
         public static readonly BindableProperty ColumnProperty = BindableProperty.CreateAttached("Column", typeof(int), typeof(Grid), 0);
         public static readonly BindableProperty RowSpanProperty = BindableProperty.CreateAttached("RowSpan", typeof(int), typeof(Grid), 1);
-        public static readonly BindableProperty ColumnSpanProperty = BindableProperty.CreateAttached("ColumnSpan", typeof(int), typeof(Grid), 1);
         public static readonly BindableProperty RowSpacingProperty = BindableProperty.Create(nameof(RowSpacing), typeof(double), typeof(Grid), 6d);
-        public static readonly BindableProperty ColumnSpacingProperty = BindableProperty.Create(nameof(ColumnSpacing), typeof(double), typeof(Grid), 6d);
 
         public static int GetRow(BindableObject b) => (int)b.GetValue(RowProperty);
         public static void SetRow(BindableObject b, int value) => b.SetValue(RowProperty, value);
@@ -160,7 +158,6 @@ namespace Xamarin.Forms
         public static void SetColumn(BindableObject b, int value) => b.SetValue(ColumnProperty, value);
 
         public double RowSpacing { get => (double)GetValue(RowSpacingProperty); set => SetValue(RowSpacingProperty, value); }
-        public double ColumnSpacing { get => (double)GetValue(ColumnSpacingProperty); set => SetValue(ColumnSpacingProperty, value); }
         public ColumnDefinitionCollection ColumnDefinitions { get; set; } = new ColumnDefinitionCollection();
         public RowDefinitionCollection RowDefinitions { get; set; } = new RowDefinitionCollection();
     }
@@ -185,9 +182,7 @@ namespace Xamarin.Forms
     public class Frame : ContentView
     {
         public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(float), typeof(Frame), -1f);
-        public static readonly BindableProperty HasShadowProperty = BindableProperty.Create(nameof(HasShadow), typeof(bool), typeof(Frame), true);
         public float CornerRadius { get => (float)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
-        public bool HasShadow { get => (bool)GetValue(HasShadowProperty); set => SetValue(HasShadowProperty, value); }
     }
 
     [ContentProperty(nameof(Content))]

@@ -35,7 +35,6 @@ namespace Xamarin.Forms
         public INavigation Navigation { get; }
 
         public event EventHandler Appearing;
-        public event EventHandler Disappearing;
         protected virtual void OnAppearing() { }
         protected virtual void OnDisappearing() { }
 
@@ -54,7 +53,6 @@ namespace Xamarin.Forms
             if (!IsShown) return;
             IsShown = false;
             OnDisappearing();
-            Disappearing?.Invoke(this, EventArgs.Empty);
         }
 
         public Task DisplayAlert(string title, string message, string cancel)
@@ -102,7 +100,6 @@ namespace Xamarin.Forms
         public NavigationPage(Page root) { Push(root); }
 
         public Page CurrentPage => stack.LastOrDefault();
-        public Page RootPage => stack.FirstOrDefault();
         internal IReadOnlyList<Page> Stack => stack;
 
         internal Task Push(Page page)
@@ -138,7 +135,6 @@ namespace Xamarin.Forms
         Page current;
         public TabbedPage() { Children = new TabCollection(this); }
         public IList<Page> Children { get; }
-        public event EventHandler CurrentPageChanged;
 
         public Page CurrentPage
         {
@@ -150,7 +146,6 @@ namespace Xamarin.Forms
                 current = value;
                 if (IsShown) { old?.SendDisappearing(); value?.SendAppearing(); }
                 OnPropertyChanged(nameof(CurrentPage));
-                CurrentPageChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 

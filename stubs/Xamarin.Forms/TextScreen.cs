@@ -153,7 +153,7 @@ namespace Xamarin.Forms
         static string TabTitle(Page tab)
         {
             var badge = Badge(tab);
-            if (badge == null && tab is NavigationPage np) badge = Badge(np.RootPage) ?? Badge(np.CurrentPage);
+            if (badge == null && tab is NavigationPage np) badge = Badge(np.Stack.FirstOrDefault()) ?? Badge(np.CurrentPage);
             return string.IsNullOrEmpty(badge) ? tab.Title : $"{tab.Title} ({badge})";
         }
 

@@ -16,12 +16,10 @@ namespace Xamarin.Forms
     public static class Forms
     {
         public static void Init() => MainThread.Start();
-        public static bool IsInitialized => MainThread.IsStarted;
     }
 
     public static class Device
     {
-        public const string iOS = "iOS";
         public const string Android = "Android";
         public static string RuntimePlatform => Android;
 
@@ -49,16 +47,15 @@ namespace Xamarin.Forms
             public Delegate Strong;            // a callback that does not belong to the subscriber itself
             public WeakReference Target;       // ... or the subscriber's own method, held weakly
             public MethodInfo Method;
-            public object Source;
         }
 
         static readonly List<Subscription> subscriptions = new List<Subscription>();
 
-        public static void Subscribe<TSender>(object subscriber, string message, Action<TSender> callback, TSender source = null) where TSender : class
+        public static void Subscribe<TSender>(object subscriber, string message, Action<TSender> callback) where TSender : class
         {
             if (subscriber == null) throw new ArgumentNullException(nameof(subscriber));
             if (callback == null) throw new ArgumentNullException(nameof(callback));
-            var s = new Subscription { Subscriber = new WeakReference(subscriber), Message = message, SenderType = typeof(TSender), Source = source };
+            var s = new Subscription { Subscriber = new WeakReference(subscriber), Message = message, SenderType = typeof(TSender) };
             if (ReferenceEquals(callback.Target, subscriber)) { s.Target = new WeakReference(callback.Target); s.Method = callback.Method; }
             else s.Strong = callback;
             lock (subscriptions) subscriptions.Add(s);
@@ -75,7 +72,7 @@ namespace Xamarin.Forms
             }
             foreach (var s in list)
             {
-                if (!s.Subscriber.IsAlive || (s.Source != null && !ReferenceEquals(s.Source, sender))) continue;
+                if (!s.Subscriber.IsAlive) continue;
                 var callback = s.Strong as Action<TSender>;
                 if (callback == null)
                 {
@@ -139,7 +136,6 @@ namespace Xamarin.Forms
             Touch();
         });
 
-        public static bool IsStarted => thread != null;
         public static bool IsInvokeRequired => thread != null && Thread.CurrentThread != thread;
         public static SynchronizationContext Context => context;
 

@@ -149,9 +149,6 @@ namespace Xamarin.Forms.Internals
                 case TimePicker t:
                     Add(t, $"Time: {DateTime.Today.Add(t.Time).ToString(t.Format, CultureInfo.CurrentCulture)}").SetTime = ts => t.Time = ts;
                     break;
-                case Switch s:
-                    Add(s, $"Switch: {(s.IsToggled ? "on" : "off")}").Toggle = () => s.IsToggled = !s.IsToggled;
-                    break;
                 case Layout layout:
                     foreach (var child in layout.ContentChildren.ToList()) Visit(child);
                     break;
@@ -169,10 +166,6 @@ namespace Xamarin.Forms.Internals
                     break;
                 case SwitchCell sc:
                     Add(sc, $"[{(sc.On ? "x" : " ")}] {sc.Text}", sc.Text).Toggle = () => sc.On = !sc.On;
-                    break;
-                case TextCell tc:
-                    if (tc.HasTapped) tap = tc.SendTapped;
-                    Add(tc, string.IsNullOrEmpty(tc.Detail) ? tc.Text : $"{tc.Text} - {tc.Detail}", tc.Text);
                     break;
                 case ListView lv:
                     if (lv.ItemsSource != null && lv.ItemTemplate != null)

@@ -404,8 +404,6 @@ namespace Xamarin.Forms.Xaml
                             case "Path": b.Path = Str(kv.Value); break;
                             case "Mode": b.Mode = (BindingMode)Enum.Parse(typeof(BindingMode), Str(kv.Value), true); break;
                             case "Converter": b.Converter = (IValueConverter)Arg(kv.Value, typeof(IValueConverter)); break;
-                            case "ConverterParameter": b.ConverterParameter = Arg(kv.Value, typeof(object)); break;
-                            case "StringFormat": b.StringFormat = Str(kv.Value); break;
                             case "Source": b.Source = Arg(kv.Value, typeof(object)); break;
                             default: throw Error(at, $"Binding has no '{kv.Key}'.");
                         }
