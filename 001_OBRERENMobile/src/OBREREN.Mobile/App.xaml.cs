@@ -21,7 +21,7 @@ namespace OBREREN.Mobile
         {
             InitializeComponent();
 
-            // the backend this app talks to: PARSE_APP_ID and PARSE_SERVER_URL, or the server on this machine
+            // The backend this app talks to: PARSE_APP_ID and PARSE_SERVER_URL, or the server on this machine
             ParseClient.Initialize(Environment.GetEnvironmentVariable("PARSE_APP_ID") ?? "OBREREN",
                 Environment.GetEnvironmentVariable("PARSE_SERVER_URL") ?? "http://localhost:61337/parse");
 

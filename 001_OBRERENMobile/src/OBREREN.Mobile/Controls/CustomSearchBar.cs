@@ -2,7 +2,7 @@ using Xamarin.Forms;
 
 namespace OBREREN.Mobile.Controls
 {
-    // drawn without the search plate underline by the Android SearchBarCustomRenderer
+    // Drawn without the search plate underline by the Android SearchBarCustomRenderer
     public class CustomSearchBar : SearchBar
     {
     }

@@ -2,7 +2,7 @@ using System;
 
 namespace welleDex.Shared.Annotations
 {
-    // marks a method that raises PropertyChanged (code-analysis hint only)
+    // Marks a method that raises PropertyChanged (code-analysis hint only)
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute
     {

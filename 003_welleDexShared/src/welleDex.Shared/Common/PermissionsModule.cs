@@ -2,7 +2,7 @@ namespace welleDex.Shared.Common
 {
     public enum PermissionsModule
     {
-        // company level
+        // Company level
         CompanyMasters,
         UserManagement,
         RatesCodes,
@@ -14,7 +14,7 @@ namespace welleDex.Shared.Common
         StudentClocking,
         DeviceManagement,
 
-        // business unit level
+        // Business unit level
         Alerts,
         DashboardAttendance,
         DashboardClocking,
@@ -27,7 +27,7 @@ namespace welleDex.Shared.Common
         JobCards,
         EmployeeActivities,
 
-        // names used by the mobile app for the modules above
+        // Names used by the mobile app for the modules above
         EmployeeDashboard = DashboardAttendance,
         ClockingDashboard = DashboardClocking,
         DeviceRecords = DashboardDevices,

@@ -49,7 +49,7 @@ namespace welleDex.Shared.Model
 
         private int LastSeenDays => LastSeenDateTime == null ? int.MaxValue : (int)(DateTime.Now - LastSeenDateTime.Value).TotalDays;
 
-        // same day ranges as the dashboard chart groups (DataGroupForChart.DaysRangeName)
+        // Same day ranges as the dashboard chart groups (DataGroupForChart.DaysRangeName)
         public string LastSeenDaysRangeName => LastSeenDays <= 2 ? "0 - 2" : LastSeenDays <= 7 ? "3 - 7" : LastSeenDays <= 40 ? "8 - 40" : "Older than 40";
 
         public string LastSeenAgeTextColor => LastSeenDays <= 2 ? "#0aca91" : LastSeenDays <= 7 ? "#FFF79646" : "#ff5252";

@@ -2,7 +2,7 @@ using System;
 
 namespace welleDex.Shared.Utility
 {
-    // whole years between two dates, and the whole months left after them
+    // Whole years between two dates, and the whole months left after them
     public class Age
     {
         public int Years { get; }
