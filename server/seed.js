@@ -182,7 +182,8 @@ async function main() {
   UD2.set({ CompanyPermissions: [UCP2] });
   await saveAll([UD1, UD2]);
   // viewer/viewer123: a user of Legacy Orchards who may only view attendance there, so the other data views are
-  // disabled tiles (J02); the app shows no biometrics, which the viewer may read (L2). Not in Demo Farms, so the user lists of Demo Farms stay as they are.
+  // disabled tiles (J02); the app shows no biometrics, which the viewer may read (L2). Not in Demo Farms, so the user
+  // lists of Demo Farms stay as they are.
   const U4 = await user('viewer', 'viewer123');
   const [UD4] = await make('UserDetails', [ud(U4, 'Vera Viewer', {
     BaseClientCompany: CO2, ImpersonatedCompany: CO2, AllowedClientCompanies: [CO2], LinkedEmployee: E9,

@@ -41,16 +41,18 @@ namespace Xamarin.Essentials
 
         static Dictionary<string, string> Read()
         {
-            if (!File.Exists(FilePath))
+            var path = FilePath;
+            if (!File.Exists(path))
                 return new Dictionary<string, string>();
-            using (var stream = File.OpenRead(FilePath))
+            using (var stream = File.OpenRead(path))
                 return (Dictionary<string, string>)serializer.ReadObject(stream);
         }
 
         static void Write(Dictionary<string, string> values)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
-            using (var stream = File.Create(FilePath))
+            var path = Path.GetFullPath(FilePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (var stream = File.Create(path))
                 serializer.WriteObject(stream, values);
         }
     }
