@@ -175,7 +175,7 @@ async function main() {
     BaseClientCompany: CO1, LastSeenDate: at(-1, 7, 45),
   }]);
   await make('UserLoginHistory', [-2, -1].map(day => ({
-    BaseClientCompany: CO1, LoginUser: U1, UserId: U1.id, LoginUserDetails: UD1, LoginDateTime: at(day, 7, 45),
+    BaseClientCompany: CO1, LoginUser: U2, UserId: U2.id, LoginUserDetails: UD2, LoginDateTime: at(day, 7, 45),
     DeviceName: 'Seed phone', DeviceType: 'Android (11)', AppVersion: '1.0 (1)',
   })));
   UD1.set({ CompanyPermissions: [UCP1], BusinessUnitPermissions: [UBP_N, UBP_S, UBP_X], PushClients: [PC1] });
@@ -221,6 +221,8 @@ async function main() {
     dev('South Gate Scanner', BU_S, 'ACTIVE', at(-5, 12)),
     dev('Old Scanner', BU_S, 'RETIRED', at(-60, 12)),
   ]);
+  // Legacy Orchards' scanner: the manager has no device rights on that unit, so no device list shows it
+  await make('DeviceDetails', [{ ...dev('Legacy Scanner', BU_X, 'ACTIVE', now), BaseClientCompany: CO2, AutoEnrollBusinessUnits: [] }]);
   const geo = new Parse.GeoPoint(-33.93, 18.86);
   await make('DeviceCheckIns', [now, new Date(now - 3600e3), at(-1, 12)].map(t => ({
     Device: DEV1, CheckInTimeStamp: t, PowerStatus: 'AC', deviceTemp: '35', CheckInMode: 'HEARTBEAT',
@@ -244,8 +246,8 @@ async function main() {
     clk(E4, 'CLOCK-ON', at(-2, 8), DEV2),
     clk(E4, 'CLOCK-OFF', at(-2, 17), DEV2),
   ]);
-  // E004 ten days ago: outside the 7 days that the clocking history (J07) shows
-  await make('ClockingRecords', [clk(E4, 'CLOCK-ON', at(-10, 8), DEV2)]);
+  // E004 ten days ago: outside the 7 days that the clocking history (J07) shows; six days ago at the first second: inside
+  await make('ClockingRecords', [clk(E4, 'CLOCK-ON', at(-10, 8), DEV2), clk(E4, 'CLOCK-OFF', at(-6, 0, 0, 1), DEV2)]);
 
   // ---- attendance ----
   const att = (e, day, AttendanceType, LeaveType, start, end, ClockingRecords = []) => {
@@ -337,6 +339,10 @@ async function main() {
   ]);
   JCARD1.set({ Employees: [JCE1, JCE2], Activities: [JCA1], EmployeeActivities: [EA1, EA2] });
   await JCARD1.save(null, MK);
+  // E008 of the Packhouse worked in North Farm yesterday, on no job card: an external clock-in for the manager
+  const ea3 = ea(E8, -1, 50, 'SCANNED', { BusinessUnit: BU_P });
+  delete ea3.JobCard;
+  await make('EmployeeActivities', [ea3]);
 
   // ---- 5.5 tickets ----
   const tk = (TicketNumber, TicketStatus, day, BusinessUnit, Employee, IssueName, IssueSeverity, linked, extra = {}) => ({
@@ -392,7 +398,7 @@ async function main() {
   S1.set('BiometricRecords', [SB1]);
   await S1.save(null, MK);
   await make('StudentsClockingRecords', [{
-    ...C, Student: S1, ScannedId: 'S001', ScannedMode: 'CLOCK-ON', ScannedDateTime: at(0, 7, 30), DeviceUsed: DEV1,
+    ...C, Student: S1, ScannedId: 'S001', ScannedMode: 'CLOCK-ON', ScannedDateTime: at(0, 0, 0, 1), DeviceUsed: DEV1,
     DeviceObjIdRef: DEV1.id, Processed: false, ManualOverride: false, SourceOfScan: 'DEVICE', AppVersion: '1.0',
   }]);
   const [BIO1] = await make('Biometrics', [{

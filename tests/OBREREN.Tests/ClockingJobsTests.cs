@@ -79,6 +79,7 @@ namespace OBREREN.Tests
             {
                 "# " + DateTime.Today.ToShortDateString(), "- E004 Lerato Mokoena | CLOCK-TAG",
                 "# " + DateTime.Today.AddDays(-2).ToShortDateString(), "- E004 Lerato Mokoena | CLOCK-OFF", "- E004 Lerato Mokoena | CLOCK-ON",
+                "# " + DateTime.Today.AddDays(-6).ToShortDateString(), "- E004 Lerato Mokoena | CLOCK-OFF", // at 00:00:01
             }, Lines(screen).Where(l => l.StartsWith("#") || l.StartsWith("- ")).Select(l => l.StartsWith("#") ? l : string.Join(" |", l.Split(" |").Take(2))));
             Assert.DoesNotContain(DateTime.Today.AddDays(-10).ToShortDateString(), screen); // seeded outside the 7 days
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -43,6 +44,8 @@ namespace OBREREN.Tests
 
             var clocking = (await new StudentClockingRecordsDataService().GetAllRecords(Query())).Single();
             Assert.Equal(("Lindiwe", "CLOCK-ON", "North Gate Scanner"), (clocking.Student.FirstName, clocking.ScannedMode, clocking.DeviceUsed.assetName));
+            // today's, scanned at its first second
+            Assert.Single(await new StudentClockingRecordsDataService().GetAllRecords(new ViewQuerySelectionObject { FilterDays = 1 }));
 
             var biometrics = new StudentBiometricsDataService();
             Assert.Equal("Lindiwe", (await biometrics.GetBiometricsForStudentId("S001")).Single().Student.FirstName);
@@ -81,6 +84,10 @@ namespace OBREREN.Tests
             var units = (await new BusinessUnitsDataService().GetAllBusinessUnits(Query())).ToList();
             Assert.Equal(3, (await devices.GetAllDevicesForBuUpdate(Query(), units.Single(b => b.BUName == "North Farm"))).Count());
             Assert.Empty(await devices.GetAllDevicesForBuUpdate(Query(), units.Single(b => b.BUName == "South Farm")));
+            // device rights per unit: the manager has them on North and South Farm, none on Legacy Orchard
+            Assert.Empty(await devices.GetAllDevices(Query(legacy)));
+            Assert.Empty(await employees.GetAllEmployees(Query(legacy), PermissionsModule.DeviceManagement));
+            Assert.Equal(DemoStaff, Sorted(await employees.GetAllEmployees(Query(), PermissionsModule.DeviceManagement, forCreatePermissions: true), e => e.EmployeeNumber));
         }
 
         [Fact]
@@ -96,6 +103,8 @@ namespace OBREREN.Tests
             var todays = all.Count(c => c.CheckInTimeStamp.ToLocalTime() >= DateTime.Today.AddSeconds(1));
             Assert.Equal(todays, (await checkIns.GetEventsForDeviceId(device.ObjectId)).Count());
             Assert.Equal(3, (await checkIns.GetEventsForDeviceId(device.ObjectId, 2)).Count());
+            var oldestFirst = new ViewQuerySelectionObject { SortField = "CheckInTimeStamp" };
+            Assert.Equal(all.Select(c => c.CheckInTimeStamp).OrderBy(t => t), (await checkIns.GetAllEvents(oldestFirst)).Select(c => c.CheckInTimeStamp));
 
             var log = (await new EventLogsDataService().GetAllEvents(Query())).Single();
             Assert.Equal(("Device started", "North Gate Scanner"), (log.Description, log.OriginatingDevice.assetName));
@@ -144,7 +153,9 @@ namespace OBREREN.Tests
             var users = new UserDetailsDataService();
             Assert.Equal(new[] { "Ada Admin", "Dirk Disabled", "Mia Manager" }, Sorted(await users.GetAllUsers(Query()), u => u.ProfileName));
             Assert.Equal("manager", (await users.GetUserDetailsWithId(access.UserDetails.ObjectId)).ProfileLogin);
-            var history = (await users.GetLoginHistoryForUser(access.UserDetails)).ToList();
+            // the seeded sign-ins of Dirk, before his profile was disabled (the manager's are pushed out by the tests' own)
+            var dirk = (await users.GetAllUsers(Query())).Single(u => u.ProfileName == "Dirk Disabled");
+            var history = (await users.GetLoginHistoryForUser(dirk)).ToList();
             Assert.Equal(2, history.Count(h => h.DeviceName == "Seed phone"));
             Assert.Equal(history.OrderByDescending(h => h.LoginDateTime), history);
             Assert.True(await users.PerformUserLogin(Server.Manager, Server.ManagerPassword));
@@ -157,7 +168,9 @@ namespace OBREREN.Tests
             var units = new BusinessUnitsDataService();
             Assert.Equal(new[] { "North Farm", "South Farm" }, (await units.GetAllBusinessUnitsForCompany(demo)).Select(b => b.BUName));
             Assert.Equal(new[] { "Legacy Orchard", "North Farm", "South Farm" }, Sorted(await units.GetBusinessUnitsForCompanies(access.AllowedCompanies), b => b.BUName));
-            Assert.Equal(3, await units.GetBusinessUnitsCount(Query()));
+            Assert.Equal(2, await units.GetBusinessUnitsCount(Query())); // as many as GetAllBusinessUnits lists
+            var viewer = await users.GetUserDetailsForTelegramNumber("+27000000004");
+            Assert.Equal(new[] { "Legacy Orchard" }, (await units.GetAllBusinessUnits(new ViewQuerySelectionObject { OverrideWithUser = viewer })).Select(b => b.BUName));
             var demoUnits = (await units.GetAllBusinessUnitsIgnoringPermissions(Query())).ToList();
             Assert.Equal(new[] { "North Farm", "Packhouse", "South Farm" }, Sorted(demoUnits, b => b.BUName));
             var orchard = (await units.GetAllBusinessUnitsIgnoringPermissions(Query(legacy))).Single();
@@ -290,6 +303,55 @@ namespace OBREREN.Tests
             var users = (await new UserDetailsDataService().GetAllUsersForPush(Query())).ToList();
             Assert.Contains("seed-device", users.Single(u => u.ProfileName == "Mia Manager").PushClients.Select(p => p.DeviceId));
             Assert.DoesNotContain(users, u => u.ProfileName == "Dirk Disabled");
+        }
+
+        [Fact]
+        public async Task L11_AnUnpermittedUnitOrNoCompanyGivesEmptyResults()
+        {
+            await SignInManager();
+            var packhouse = (await new BusinessUnitsDataService().GetAllBusinessUnitsIgnoringPermissions(Query())).Single(b => b.BUName == "Packhouse");
+            var unpermitted = new ViewQuerySelectionObject { FilterByBusinessUnits = new ObservableCollection<BusinessUnitObject> { packhouse } };
+            var attendance = new AttendanceRecordsDataService();
+            Assert.Empty(await attendance.GetAllRecords(unpermitted));
+            Assert.Empty(await attendance.GetAllRecordsForGroups(unpermitted));
+            Assert.Empty(await attendance.GetAllLeaveRecords(unpermitted));
+            Assert.Empty(await new ClockingRecordsDataService().GetAllRecords(unpermitted));
+            Assert.Empty(await new ClockingRecordsDataService().GetAllRecordsForCurrentManager(unpermitted));
+            Assert.Empty(await new EmployeeActivitiesDataService().GetAllEmployeeActivities(unpermitted));
+            Assert.Empty(await new JobCardsDataService().GetAllJobCards(unpermitted));
+            Assert.Empty(await new EmployeeLeaveDataService().GetAllRecords(unpermitted));
+            Assert.Empty(await new EmployeeMonthlyAttendanceDataService().GetAllRecords(unpermitted));
+            Assert.Empty(await new EmployeeDataService().GetAllEmployees(unpermitted, PermissionsModule.EmployeeManagement));
+            Assert.Empty(await new DeviceRecordsDataService().GetAllDevices(unpermitted));
+
+            var activityId = (await new EmployeeActivitiesDataService().GetAllEmployeeActivities(Query())).First().ObjectId;
+            var user = UserAccess.Instance.UserDetails; // a user of no company
+            (user.ImpersonatedCompany, user.BaseClientCompany) = (null, null);
+            Assert.Null(await new EmployeeActivitiesDataService().GetEmployeeActivityForId(activityId));
+            Assert.Empty(await new OvertimeTypesDataService().GetAllOvertimeTypes(Query()));
+            Assert.Empty(await new RateCodesDataService().GetAllRateCodes(Query()));
+            Assert.Empty(await new StudentDataService().GetAllStudents(Query()));
+            Assert.Empty(await new StudentDataService().GetAllActiveRecordsWithoutBiometrics(Query()));
+            Assert.Empty(await new StudentClockingRecordsDataService().GetAllRecords(Query()));
+            Assert.Empty(await new JobActivitiesDataService().GetAllActivities(Query()));
+            Assert.Empty(await new JobTemplatesDataService().GetAllJobTemplates(Query()));
+            Assert.Empty(await new UserDetailsDataService().GetAllUsers(Query()));
+            Assert.Empty(await new JobMastersCategoryDataService().GetAllCategories(Query()));
+            Assert.Empty(await new LocationsDataService().GetAllLocations(Query()));
+            Assert.Empty(await new EmployeeJobTitlesDataService().GetAllJobTitles(Query()));
+            Assert.Empty(await new JobMastersTypeDataService().GetAllTypes(Query()));
+        }
+
+        [Fact]
+        public async Task L12_ActivitiesWorkedInAPermittedUnitKeepTheWindowFiltersAndCompany()
+        {
+            var legacy = await SignInManager();
+            var activities = new EmployeeActivitiesDataService();
+            // E008 of the Packhouse worked in North Farm yesterday
+            Assert.Equal(new[] { "E001", "E002", "E008" }, Sorted(await activities.GetAllEmployeeActivities(new ViewQuerySelectionObject { FilterDays = 1 }, true), a => a.Employee.EmployeeNumber));
+            var manual = new ViewQuerySelectionObject { Filters = new[] { new ViewQueryFilterFields { FieldName = "CaptureMethod", FieldValue = "MANUAL" } } };
+            Assert.Equal(new[] { "E002" }, Sorted(await activities.GetAllEmployeeActivities(manual, true), a => a.Employee.EmployeeNumber));
+            Assert.Empty(await activities.GetAllEmployeeActivities(Query(legacy), true));
         }
     }
 }

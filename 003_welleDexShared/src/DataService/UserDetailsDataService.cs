@@ -89,12 +89,18 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<UserDetailsObject>> GetAllUsers(ViewQuerySelectionObject config)
         {
-            return await InitQueryForSelection(config).FindAsync();
+            var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<UserDetailsObject>();
+            return await query.FindAsync();
         }
 
         public async Task<IEnumerable<UserDetailsObject>> GetAllUsersForPush(ViewQuerySelectionObject config)
         {
-            return await InitQueryForSelection(config).WhereExists("PushClients").FindAsync();
+            var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<UserDetailsObject>();
+            return await query.WhereExists("PushClients").FindAsync();
         }
 
         public async Task<UserDetailsObject> GetUserDetailsForID(string objId)

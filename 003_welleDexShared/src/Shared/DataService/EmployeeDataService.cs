@@ -154,7 +154,7 @@ namespace welleDex.Shared.DataService
                 if (module == PermissionsModule.DeviceManagement)
                 {
                     allowedBuList = uDetails.BusinessUnitPermissionsList
-                        .Where(r => needed.Contains("Read"))
+                        .Where(r => needed.Contains(r.DashboardDevicesAccess))
                         .Select(bu => bu.BusinessUnit)
                         .ToList();
                 }
@@ -280,12 +280,17 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<EmployeeObject>> GetAllEmployees(ViewQuerySelectionObject config, PermissionsModule module, bool forCreatePermissions = false)
         {
-            return await InitQueryForSelection(config, module, forCreatePermissions).FindAsync();
+            var query = InitQueryForSelection(config, module, forCreatePermissions);
+            if (query == null)
+                return new List<EmployeeObject>();
+            return await query.FindAsync();
         }
 
         public async Task<IEnumerable<EmployeeObject>> GetAllManagers(ViewQuerySelectionObject config)
         {
             var query = InitQueryForSelection(config, PermissionsModule.EmployeeManagement);
+            if (query == null)
+                return new List<EmployeeObject>();
 
             var gName = new string[] { "OWNER", "BU MANAGER", "MANAGER" };
             query = query.WhereContainedIn("PositionType", gName);
@@ -296,6 +301,8 @@ namespace welleDex.Shared.DataService
         public async Task<IEnumerable<EmployeeObject>> GetAllRecordsForCurrentManager(ViewQuerySelectionObject config)
         {
             var query = InitQueryForSelection(config, PermissionsModule.EmployeeManagement);
+            if (query == null)
+                return new List<EmployeeObject>();
             
             if (UserAccess.Instance.UserDetails.DashboardWorkforceFilterEnabled == false)
             {
@@ -308,6 +315,8 @@ namespace welleDex.Shared.DataService
         public async Task<IEnumerable<EmployeeObject>> GetAllRecordsWithBiometricsForCurrentManager(ViewQuerySelectionObject config)
         {
             var query = InitQueryForSelection(config, PermissionsModule.EmployeeBiometrics);
+            if (query == null)
+                return new List<EmployeeObject>();
 
             if (UserAccess.Instance.UserDetails.DashboardWorkforceFilterEnabled == false)
             {
@@ -322,6 +331,8 @@ namespace welleDex.Shared.DataService
         public async Task<IEnumerable<EmployeeObject>> GetAllRecordsWithBiometrics(ViewQuerySelectionObject config)
         {
             var query = InitQueryForSelection(config, PermissionsModule.EmployeeBiometrics);
+            if (query == null)
+                return new List<EmployeeObject>();
             query = query.WhereEqualTo("BiometricData", true);
 
             return await query.FindAsync();
@@ -331,6 +342,8 @@ namespace welleDex.Shared.DataService
         {
             config.FilterActiveOnly = true;
             var query = InitQueryForSelection(config, PermissionsModule.EmployeeBiometrics, forCreatePermissions);
+            if (query == null)
+                return new List<EmployeeObject>();
             query = query.WhereEqualTo("BiometricData", false);
 
             return await query.FindAsync();
@@ -339,6 +352,8 @@ namespace welleDex.Shared.DataService
         public async Task<IEnumerable<EmployeeObject>> GetAllRecordsForClockingDashboard(ViewQuerySelectionObject config)
         {
             var query = InitQueryForSelection(config, PermissionsModule.DashboardClocking);
+            if (query == null)
+                return new List<EmployeeObject>();
             query = query.WhereEqualTo("BiometricData", true);
             query = query.WhereEqualTo("ActiveEmployee", true);
 
@@ -348,6 +363,8 @@ namespace welleDex.Shared.DataService
         public async Task<IEnumerable<EmployeeObject>> GetAllRecordsForAttendanceDashboard(ViewQuerySelectionObject config)
         {
             var query = InitQueryForSelection(config, PermissionsModule.DashboardAttendance);
+            if (query == null)
+                return new List<EmployeeObject>();
             query = query.WhereEqualTo("ActiveEmployee", true);
 
             return await query.FindAsync();
@@ -356,6 +373,8 @@ namespace welleDex.Shared.DataService
         public async Task<int> GetRecordsCountForAttendanceDashboard(ViewQuerySelectionObject config)
         {
             var query = InitQueryForSelection(config, PermissionsModule.DashboardAttendance);
+            if (query == null)
+                return 0;
             query = query.WhereEqualTo("ActiveEmployee", true);
 
             return await query.CountAsync();
@@ -377,6 +396,8 @@ namespace welleDex.Shared.DataService
         public async Task<IEnumerable<EmployeeObject>> GetAllEmployeesForJobCard(ViewQuerySelectionObject config)
         {
             var query = InitQueryForSelection(config, PermissionsModule.EmployeeActivities, false, true);
+            if (query == null)
+                return new List<EmployeeObject>();
             return await query.FindAsync();
         }
     }

@@ -86,7 +86,10 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<EmployeeJobTitleObject>> GetAllJobTitles(ViewQuerySelectionObject config)
         {
-            return await InitQueryForSelection(config).FindAsync();
+            var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<EmployeeJobTitleObject>();
+            return await query.FindAsync();
         }
     }
 }

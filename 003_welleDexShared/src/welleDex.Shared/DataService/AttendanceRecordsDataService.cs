@@ -379,6 +379,8 @@ namespace welleDex.Shared.DataService
         public async Task<IEnumerable<AttendanceRecordObject>> GetAllRecords(ViewQuerySelectionObject config, bool includeExternalClockedIn = false)
         {
             var query = InitQueryForSelection(config, includeExternalClockedIn);
+            if (query == null)
+                return new List<AttendanceRecordObject>();
 
 
             var results = await query.FindAsync();
@@ -388,6 +390,8 @@ namespace welleDex.Shared.DataService
         public async Task<IEnumerable<AttendanceRecordObject>> GetAllRecordsForGroups(ViewQuerySelectionObject config)
         {
             var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<AttendanceRecordObject>();
             var mustHaveGroups = new List<GroupsObject>();
             mustHaveGroups.Add((GroupsObject)ParseObject.CreateWithoutData("Groups", "RMLyDVeG4e")); //general
             mustHaveGroups.Add((GroupsObject)ParseObject.CreateWithoutData("Groups", "c2pwWYzbyF")); //submitted timesheets
@@ -415,6 +419,8 @@ namespace welleDex.Shared.DataService
         public async Task<IEnumerable<AttendanceRecordObject>> GetAllLeaveRecords(ViewQuerySelectionObject config)
         {
             var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<AttendanceRecordObject>();
 
             query = query.WhereContains("AttendanceType", "LEAVE");
 
@@ -427,6 +433,8 @@ namespace welleDex.Shared.DataService
         public async Task<IEnumerable<AttendanceRecordObject>> GetAllRecordsForAttendanceDashboard(ViewQuerySelectionObject config, bool includeExternalClockedIn = false)
         {
             var query = InitQueryForSelection(config, includeExternalClockedIn);
+            if (query == null)
+                return new List<AttendanceRecordObject>();
 
 
             var results = await query.FindAsync();

@@ -46,7 +46,7 @@ namespace welleDex.Shared.DataService
                 if (user.AllowedBusinessUnits != null)
                 {
                     List<string> allowedBusinessUnits = new List<string> ();
-                    foreach(var bu in UserAccess.Instance.AllowedBusinessUnits)
+                    foreach(var bu in user.AllowedBusinessUnits)
                     {
                         allowedBusinessUnits.Add(bu.ObjectId);
                     }
@@ -212,7 +212,16 @@ namespace welleDex.Shared.DataService
                 query = query.WhereEqualTo("BaseClientCompany", config.CompanyToFilterWith);
             }
 
+            if (!user.IsSpecialUser)
+            {
+                if (user.AllowedBusinessUnits != null)
+                    query = query.WhereContainedIn("objectId", user.AllowedBusinessUnits.Select(bu => bu.ObjectId).ToList());
+                else
+                    return 0;
+            }
 
+            if (config.FilterActiveOnly == true)
+                query = query.WhereEqualTo("Archived", false);
 
             return await query.CountAsync();
         }

@@ -141,7 +141,7 @@ namespace welleDex.Shared.DataService
             if (config.FilterDays > 0)
             {
                 DateTime currentDay = DateTime.Now;
-                DateTime firstDayOfToday = currentDay.AddDays((config.FilterDays - 1) * -1);
+                DateTime firstDayOfToday = currentDay.Date.AddDays((config.FilterDays - 1) * -1);
                 DateTime lastDayOfToday = new DateTime(currentDay.Year, currentDay.Month, currentDay.Day, 23, 59, 59, 999, DateTimeKind.Local);
 
                 query = query.WhereGreaterThanOrEqualTo("ScannedDateTime", firstDayOfToday);
@@ -284,7 +284,7 @@ namespace welleDex.Shared.DataService
                 if (config.FilterDays > 0)
                 {
                     DateTime currentDay = DateTime.Now;
-                    DateTime firstDayOfToday = currentDay.AddDays((config.FilterDays - 1) * -1);
+                    DateTime firstDayOfToday = currentDay.Date.AddDays((config.FilterDays - 1) * -1);
                     DateTime lastDayOfToday = new DateTime(currentDay.Year, currentDay.Month, currentDay.Day, 23, 59, 59, 999, DateTimeKind.Local);
 
                     allRecordsQuery = allRecordsQuery.WhereGreaterThanOrEqualTo("ScannedDateTime", firstDayOfToday);
@@ -343,12 +343,17 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<ClockingRecordsObject>> GetAllRecords(ViewQuerySelectionObject config, bool includeExternalClockedIn = false)
         {
-            return await InitQueryForSelection(config, includeExternalClockedIn).FindAsync();
+            var query = InitQueryForSelection(config, includeExternalClockedIn);
+            if (query == null)
+                return new List<ClockingRecordsObject>();
+            return await query.FindAsync();
         }
 
         public async Task<IEnumerable<ClockingRecordsObject>> GetAllRecordsForCurrentManager(ViewQuerySelectionObject config, bool includeExternalClockedIn = false)
         {
             var query = InitQueryForSelection(config, includeExternalClockedIn);
+            if (query == null)
+                return new List<ClockingRecordsObject>();
 
             if (!UserAccess.Instance.UserDetails.DashboardWorkforceFilterEnabled)
             {

@@ -107,7 +107,8 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<DeviceCheckInObject>> GetAllEvents(ViewQuerySelectionObject config)
         {
-            return await InitQueryForSelection(config).OrderByDescending("createdAt").FindAsync();
+            var query = InitQueryForSelection(config);
+            return await (config.SortField != "" ? query : query.OrderByDescending("createdAt")).FindAsync();
         }
 
         public async Task<IEnumerable<DeviceCheckInObject>> GetEventsForDeviceId(string deviceId, int days = 0)

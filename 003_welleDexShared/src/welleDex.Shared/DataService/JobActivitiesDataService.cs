@@ -99,7 +99,10 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<JobActivitiesObject>> GetAllActivities(ViewQuerySelectionObject config)
         {
-            return await InitQueryForSelection(config).FindAsync();
+            var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<JobActivitiesObject>();
+            return await query.FindAsync();
         }
     }
 }

@@ -192,12 +192,18 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<JobCardsObject>> GetAllJobCards(ViewQuerySelectionObject config)
         {
-            return await InitQueryForSelection(config, false).FindAsync();
+            var query = InitQueryForSelection(config, false);
+            if (query == null)
+                return new List<JobCardsObject>();
+            return await query.FindAsync();
         }
 
         public async Task<JobCardsObject> GetJobCardWithId(string jobCardId)
         {
-            return await InitQueryForSelection(new ViewQuerySelectionObject()).GetAsync(jobCardId);
+            var query = InitQueryForSelection(new ViewQuerySelectionObject());
+            if (query == null)
+                return null;
+            return await query.GetAsync(jobCardId);
         }
     }
 }

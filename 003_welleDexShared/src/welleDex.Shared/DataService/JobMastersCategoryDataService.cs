@@ -93,7 +93,10 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<JobMastersCategoryObject>> GetAllCategories(ViewQuerySelectionObject config)
         {
-            return await InitQueryForSelection(config).FindAsync();
+            var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<JobMastersCategoryObject>();
+            return await query.FindAsync();
         }
     }
 }

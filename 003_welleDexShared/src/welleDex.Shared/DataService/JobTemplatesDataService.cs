@@ -79,7 +79,10 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<JobTemplateObject>> GetAllJobTemplates(ViewQuerySelectionObject config)
         {
-            return await InitQueryForSelection(config).FindAsync();
+            var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<JobTemplateObject>();
+            return await query.FindAsync();
         }
     }
 }

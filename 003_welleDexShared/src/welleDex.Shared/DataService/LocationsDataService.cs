@@ -94,7 +94,10 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<LocationsObject>> GetAllLocations(ViewQuerySelectionObject config)
         {
-            return await InitQueryForSelection(config).FindAsync();
+            var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<LocationsObject>();
+            return await query.FindAsync();
         }
     }
 }

@@ -75,7 +75,10 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<RateCodesObject>> GetAllRateCodes(ViewQuerySelectionObject config)
         {
-            return await InitQueryForSelection(config).FindAsync();
+            var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<RateCodesObject>();
+            return await query.FindAsync();
         }
     }
 }

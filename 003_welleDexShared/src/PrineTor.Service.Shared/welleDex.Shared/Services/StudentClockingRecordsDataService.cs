@@ -85,7 +85,7 @@ namespace welleDex.Shared.DataService
             if (config.FilterDays > 0)
             {
                 DateTime sd = DateTime.Now;
-                DateTime sde = sd.AddDays(-(config.FilterDays - 1));
+                DateTime sde = sd.Date.AddDays(-(config.FilterDays - 1));
                 query = query.WhereGreaterThanOrEqualTo("ScannedDateTime", sde);
             }
 
@@ -108,7 +108,10 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<StudentClockingObject>> GetAllRecords(ViewQuerySelectionObject config)
         {
-            return await InitQueryForSelection(config).FindAsync();
+            var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<StudentClockingObject>();
+            return await query.FindAsync();
         }
     }
 }

@@ -94,7 +94,10 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<StudentObject>> GetAllStudents(ViewQuerySelectionObject config)
         {
-            return await InitQueryForSelection(config).FindAsync();
+            var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<StudentObject>();
+            return await query.FindAsync();
         }
 
         public async Task<StudentObject> GetStudentDetailsForId(string objId)
@@ -110,7 +113,10 @@ namespace welleDex.Shared.DataService
         public async Task<IEnumerable<StudentObject>> GetAllActiveRecordsWithoutBiometrics(ViewQuerySelectionObject config)
         {
             config.FilterActiveOnly = true;
-            return await InitQueryForSelection(config).WhereEqualTo("BiometricData", false).FindAsync();
+            var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<StudentObject>();
+            return await query.WhereEqualTo("BiometricData", false).FindAsync();
         }
     }
 }

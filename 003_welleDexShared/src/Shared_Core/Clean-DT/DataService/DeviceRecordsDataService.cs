@@ -59,7 +59,7 @@ namespace welleDex.Shared.DataService
                 if (!user.IsSpecialUser)
                 {
                     string[] needed = { "Read", "Update", "Delete" };
-                    var allowedBuList = user.BusinessUnitPermissionsList.Where(r => needed.Contains("Read")).Select(bu => bu.BusinessUnit).ToList();
+                    var allowedBuList = user.BusinessUnitPermissionsList.Where(r => needed.Contains(r.DashboardDevicesAccess)).Select(bu => bu.BusinessUnit).ToList();
                     if (config.FilterByBusinessUnits != null)
                     {
                         ObservableCollection<BusinessUnitObject> totalAllowed = new ObservableCollection<BusinessUnitObject>(config.FilterByBusinessUnits.Where(t2 => allowedBuList.Any(t1 => t2.ObjectId == t1.ObjectId)));
@@ -137,12 +137,16 @@ namespace welleDex.Shared.DataService
         public async Task<IEnumerable<DeviceDetailsObject>> GetAllDevices(ViewQuerySelectionObject config)
         {
             var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<DeviceDetailsObject>();
             return await query.FindAsync();
         }
         public async Task<IEnumerable<DeviceDetailsObject>> GetAllDevicesForBuUpdate(ViewQuerySelectionObject config, BusinessUnitObject businessUnit)
         {
             config.OverrideBusinessUnitDefaults = true; //override BU with bios and just getting devices ..need pointer bu which devices will be updated
             var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<DeviceDetailsObject>();
             query = query.WhereEqualTo("EnableAutoEnrollment", true);
             query = query.WhereEqualTo("AutoEnrollBusinessUnits", businessUnit);
             return await query.FindAsync();
@@ -151,6 +155,8 @@ namespace welleDex.Shared.DataService
         public async Task<IEnumerable<DeviceDetailsObject>> GetAllDevicesForDashboard(ViewQuerySelectionObject config)
         {
             var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<DeviceDetailsObject>();
             query = query.WhereNotEqualTo("HideInDashboard", true);
             query = query.WhereEqualTo("assetStatus", "ACTIVE");
             return await query.FindAsync();

@@ -154,8 +154,24 @@ namespace welleDex.Shared.DataService
                 //this is needed to get those users that clocked in from alt business units --> put it here otherwise it breaks all other report filters
 
                 var query2 = new ParseQuery<EmployeeActivityObject>();
+                query2 = query2.WhereEqualTo("BaseClientCompany", config.CompanyToFilterWith ?? user.ImpersonatedCompany ?? user.BaseClientCompany);
+                query2 = includeDeleted ? query2.WhereEqualTo("DeletedRecord", true) : query2.WhereNotEqualTo("DeletedRecord", true);
+                if (config.Filters != null)
+                {
+                    for (int i = 0; i < config.Filters.Length; i++)
+                    {
+                        if (config.Filters[i].FieldValueInt32 > 0)
+                            query2 = query2.WhereEqualTo(config.Filters[i].FieldName, config.Filters[i].FieldValueInt32);
+                        else if (config.Filters[i].FieldValue != null)
+                            query2 = query2.WhereEqualTo(config.Filters[i].FieldName, config.Filters[i].FieldValue);
+                        else if (config.Filters[i].FieldValueObject != null)
+                            query2 = query2.WhereEqualTo(config.Filters[i].FieldName, config.Filters[i].FieldValueObject);
+                        else if (config.Filters[i].FieldValuePartial != null)
+                            query2 = query2.WhereMatches(config.Filters[i].FieldName, config.Filters[i].FieldValuePartial, "i");
+                    }
+                }
 
-                //nothing to do as we are basically searching for other BU's by user not itself
+                //the same company, deleted and field filters as above, but searching for other BU's by user not itself
                 List<BusinessUnitObject> allowedBuList;
                 string[] needed = { "Read", "Update", "Delete" };
                 if (user.IsSpecialUser)
@@ -211,7 +227,7 @@ namespace welleDex.Shared.DataService
                 if (config.FilterDays > 0)
                 {
                     var now = DateTime.Now;
-                    var start = now.AddDays((config.FilterDays - 1) * -1);
+                    var start = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0, DateTimeKind.Local).AddDays(config.FilterDays * -1);
                     var endTime = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59, 999, DateTimeKind.Local);
 
                     query2 = query2.WhereGreaterThanOrEqualTo("StartDateTime", start);
@@ -285,12 +301,16 @@ namespace welleDex.Shared.DataService
         public async Task<IEnumerable<EmployeeActivityObject>> GetAllEmployeeActivities(ViewQuerySelectionObject config, bool includeExternalClockedIn = false)
         {
             var query = InitQueryForSelection(config, includeExternalClockedIn: includeExternalClockedIn);
+            if (query == null)
+                return new List<EmployeeActivityObject>();
             return await query.FindAsync();
         }
 
         public async Task<EmployeeActivityObject> GetEmployeeActivityForId(string objectId)
         {
             var query = InitQueryForSelection(new ViewQuerySelectionObject());
+            if (query == null)
+                return null;
             return await query.GetAsync(objectId);
         }
     }

@@ -213,7 +213,10 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<EmployeeLeaveObject>> GetAllRecords(ViewQuerySelectionObject config)
         {
-            return await InitQueryForSelection(config).FindAsync();
+            var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<EmployeeLeaveObject>();
+            return await query.FindAsync();
         }
 
         /// <summary>
@@ -223,7 +226,10 @@ namespace welleDex.Shared.DataService
         /// <returns></returns>
         public async Task<IEnumerable<EmployeeLeaveObject>> GetAllProcessedRecords(ViewQuerySelectionObject config)
         {
-            return await InitQueryForSelection(config).WhereEqualTo("Status", "PROCESSED").FindAsync();
+            var query = InitQueryForSelection(config);
+            if (query == null)
+                return new List<EmployeeLeaveObject>();
+            return await query.WhereEqualTo("Status", "PROCESSED").FindAsync();
         }
     }
 }

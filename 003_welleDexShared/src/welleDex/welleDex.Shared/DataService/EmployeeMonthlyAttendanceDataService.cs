@@ -132,7 +132,10 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<EmployeeMonthlyAttendanceObject>> GetAllRecords(ViewQuerySelectionObject config)
         {
-            return await this.InitQueryForSelection(config).FindAsync();
+            var query = this.InitQueryForSelection(config);
+            if (query == null)
+                return new List<EmployeeMonthlyAttendanceObject>();
+            return await query.FindAsync();
         }
     }
 }

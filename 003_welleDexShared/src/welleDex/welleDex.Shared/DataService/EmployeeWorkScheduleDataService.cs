@@ -76,7 +76,10 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<EmployeeWorkScheduleObject>> GetAllWorkSchedules(ViewQuerySelectionObject config)
         {
-            return await this.InitQueryForSelection(config).FindAsync();
+            var query = this.InitQueryForSelection(config);
+            if (query == null)
+                return new List<EmployeeWorkScheduleObject>();
+            return await query.FindAsync();
         }
     }
 }

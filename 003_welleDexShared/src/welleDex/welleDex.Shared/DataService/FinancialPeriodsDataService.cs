@@ -68,7 +68,10 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<FinancialPeriodObject>> GetAllFinancialPeriods(ViewQuerySelectionObject config)
         {
-            return await this.InitQueryForSelection(config).FindAsync();
+            var query = this.InitQueryForSelection(config);
+            if (query == null)
+                return new List<FinancialPeriodObject>();
+            return await query.FindAsync();
         }
 
         /// <summary>
@@ -78,7 +81,10 @@ namespace welleDex.Shared.DataService
         /// <returns></returns>
         public async Task<IEnumerable<FinancialPeriodObject>> GetAllFinancialPeriodsWithData(ViewQuerySelectionObject config)
         {
-            return await this.InitQueryForSelection(config).WhereGreaterThan("CountEmployeeMonthlyRecords",0).FindAsync();
+            var query = this.InitQueryForSelection(config);
+            if (query == null)
+                return new List<FinancialPeriodObject>();
+            return await query.WhereGreaterThan("CountEmployeeMonthlyRecords",0).FindAsync();
         }
     }
 }

@@ -64,7 +64,10 @@ namespace welleDex.Shared.DataService
 
         public async Task<IEnumerable<GroupsObject>> GetAllRecords(ViewQuerySelectionObject config)
         {
-            return await this.InitQueryForSelection(config).FindAsync();
+            var query = this.InitQueryForSelection(config);
+            if (query == null)
+                return new List<GroupsObject>();
+            return await query.FindAsync();
         }
     }
 }
