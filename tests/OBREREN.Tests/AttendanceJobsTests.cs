@@ -73,6 +73,8 @@ namespace OBREREN.Tests
 
             TextScreen.Tap("Refresh");
             Assert.Contains(counts, Screen());
+            Server.Offline(() => TextScreen.Tap("Refresh"));
+            Assert.Contains("Alert: Load Error: There was an error loading the records!", Screen());
         }
 
         [Fact]

@@ -22,6 +22,18 @@ namespace OBREREN.Tests
 
         public static void Use() { }
 
+        // the action runs without a network, as a phone without signal: every request to the server fails
+        public static void Offline(Action action)
+        {
+            ParseClient.Initialize("OBREREN", "http://127.0.0.1:1/parse");
+            try { action(); }
+            finally
+            {
+                ParseClient.Initialize(Environment.GetEnvironmentVariable("PARSE_APP_ID") ?? "OBREREN",
+                    Environment.GetEnvironmentVariable("PARSE_SERVER_URL") ?? "http://localhost:61337/parse");
+            }
+        }
+
         // signs in through UserAccess as the library's callers do
         public static async Task<bool> SignIn(string user, string password)
         {

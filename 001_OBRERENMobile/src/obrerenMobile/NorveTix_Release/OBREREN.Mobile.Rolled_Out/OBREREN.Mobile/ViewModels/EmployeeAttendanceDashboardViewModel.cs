@@ -9,6 +9,7 @@ using welleDex.Shared.Interfaces;
 using welleDex.Shared.Model;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
+using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
 
 namespace OBREREN.Mobile.ViewModels
@@ -449,9 +450,13 @@ namespace OBREREN.Mobile.ViewModels
 
                 UserDialogs.Instance.HideLoading();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                var attributes = new Dictionary<string, string> { { "Function", "RefreshData" } };
+                Crashes.TrackError(ex, attributes);
+
                 UserDialogs.Instance.HideLoading();
+                UserDialogs.Instance.Alert("There was an error loading the records!", "Load Error");
             }
         }
 
