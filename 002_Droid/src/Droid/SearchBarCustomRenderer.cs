@@ -16,6 +16,7 @@ namespace OBREREN.Mobile.Droid
         /// <param name="e">Property changed event handler</param>
         protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            base.OnElementPropertyChanged(sender, e);
             Xamarin.Forms.Color borderColor = Xamarin.Forms.Color.LightGray;
             SearchView search = this.Control;
             int ids = search.Context.Resources.GetIdentifier("android:id/search_plate", null, null);
