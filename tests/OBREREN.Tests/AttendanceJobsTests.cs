@@ -42,6 +42,9 @@ namespace OBREREN.Tests
         {
             Phone.SignIn();
             TextScreen.Tap("Employee Attendance Dashboard");
+            TextScreen.Toggle("All Your Business Units");
+            TextScreen.Tap("North Farm"); // a unit picked, then all of them again
+            TextScreen.Toggle("All Your Business Units");
             TextScreen.Tap("VIEW");
             const string counts = "Absent\n1\nClocked\n1\nManual Captures\n1\nSick\n1\nOther Leave\n1\nClocking not required\n2\n";
             var screen = Screen();

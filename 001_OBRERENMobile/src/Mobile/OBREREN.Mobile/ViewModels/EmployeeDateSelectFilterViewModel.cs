@@ -110,7 +110,7 @@ namespace OBREREN.Mobile.ViewModels
             }
 
             ObservableCollection<BusinessUnitObject> bUnits = null;
-            if (SelectedBusinessUnits.Count > 0)
+            if (UseAllBusinessUnits == false && SelectedBusinessUnits.Count > 0)
             {
                 bUnits =new ObservableCollection<BusinessUnitObject>(SelectedBusinessUnits.Cast<BusinessUnitObject>());
             }
