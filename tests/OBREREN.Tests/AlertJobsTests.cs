@@ -110,6 +110,9 @@ namespace OBREREN.Tests
             Assert.Contains("== Alert Details ==", screen);
             Assert.Contains("DATA ADMIN TO ACTION", screen);
             Assert.Contains($"with note: {reason}", screen);
+            TextScreen.Tap("Update with Solution"); // opened again, the solution shows its reason
+            Assert.Contains($"Editor(Type your reason in here...): {reason}\n", TextScreen.Render().Replace("\r\n", "\n"));
+            TextScreen.Back();
 
             var alert = await Alert(1011);
             Assert.Equal(("DATA ADMIN TO ACTION", 200, "Add Manual Clocking", reason),

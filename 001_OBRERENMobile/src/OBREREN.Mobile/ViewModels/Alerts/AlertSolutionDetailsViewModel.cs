@@ -39,6 +39,10 @@ namespace OBREREN.Mobile.ViewModels.Alerts
                 {
                     _dataObj = value;
                     RaisePropertyChanged(() => DataObj);
+                    RaisePropertyChanged(() => SolutionNote);
+                    RaisePropertyChanged(() => SelectedLeaveType);
+                    RaisePropertyChanged(() => IodAvailable);
+                    RaisePropertyChanged(() => IodSickLeave);
                     ApplyDataCommand.RaiseCanExecuteChanged();
                 }
             }
