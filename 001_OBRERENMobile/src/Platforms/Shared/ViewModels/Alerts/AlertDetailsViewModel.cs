@@ -113,6 +113,9 @@ namespace OBREREN.Mobile.ViewModels
                 RaisePropertyChanged(() => EmployeeNumberWithFullName);
                 RaisePropertyChanged(() => AlertDescription);
                 RaisePropertyChanged(() => LastNote);
+                RaisePropertyChanged(() => LastNoteDate);
+                RaisePropertyChanged(() => LinkedRecordDate);
+                RaisePropertyChanged(() => LastNoteUser);
 
                 UserDialogs.Instance.HideLoading();
             }
