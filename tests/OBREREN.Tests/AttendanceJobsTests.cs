@@ -142,8 +142,8 @@ namespace OBREREN.Tests
             Assert.Contains("== Employee Attendance Totals ==", screen);
             Assert.Contains("Employee Count\n4\nAttendance Days\n4.0\n", screen);
             Assert.Contains("Days Worked per Employee\n1.000\n", screen);
-            // Demo Period runs from 20 days ago to 10 days ahead, counted up to today; the holiday is 10 days ago
-            Assert.Contains("Days in Period\n20\nSaturdays in Period\n3\nSundays in Period\n3\nPublic Holidays in Period\n1\n", screen);
+            // Demo Period runs from 20 days ago to 10 days ahead, counted up to today (21 days); the holiday is 10 days ago
+            Assert.Contains("Days in Period\n21\nSaturdays in Period\n3\nSundays in Period\n3\nPublic Holidays in Period\n1\n", screen);
         }
     }
 }

@@ -421,12 +421,12 @@ namespace OBREREN.Mobile.ViewModels
             var periodStartDate = SelectedPeriod.StartDate.GetValueOrDefault();
             var periodEndDate = SelectedPeriod.EndDate.GetValueOrDefault().Date > DateTime.Today ? DateTime.Today : SelectedPeriod.EndDate.GetValueOrDefault();
 
-            PeriodDays = periodEndDate.Subtract(periodStartDate).Days;
+            PeriodDays = periodEndDate.Subtract(periodStartDate).Days + 1;
 
             var saturdayCount = 0;
             var sundayCount = 0;
             var holidayCount = 0;
-            for (var index = 0; index <= PeriodDays; index++)
+            for (var index = 0; index < PeriodDays; index++)
             {
                 var date = periodStartDate.AddDays(index);
                 if (HolidaysList.Contains(date))
