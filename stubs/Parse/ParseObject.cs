@@ -1,5 +1,5 @@
 // Stand-in replacement for the Parse .NET SDK 1.x: ParseObject — the base of the app's [ParseClassName] models
-// (property storage mapped through [ParseFieldName], dirty tracking, deep save of new children, in-place fetch)
+// (property storage mapped through [ParseFieldName], dirty tracking and revert, deep save of new children, in-place fetch)
 // and the reflection-based lookup of subclasses by Parse class name (nothing registers them).
 using System;
 using System.Collections;
@@ -25,6 +25,8 @@ namespace Parse
         readonly object _sync = new object();
         Dictionary<string, object> _data = new Dictionary<string, object>();
         readonly Dictionary<string, FieldOp> _ops = new Dictionary<string, FieldOp>();
+        readonly Dictionary<string, object> _saved = new Dictionary<string, object>(); // a dirty field's server value, for Revert
+        static readonly object Unset = new object();
 
         protected ParseObject() { ClassName = ClassNameOf(GetType()) ?? GetType().Name; }
         internal ParseObject(string className) { ClassName = className; }
@@ -69,6 +71,7 @@ namespace Parse
             var key = FieldNameFor(propertyName);
             lock (_sync)
             {
+                KeepSaved(key);
                 _data[key] = value;
                 _ops[key] = new FieldOp();
             }
@@ -80,6 +83,7 @@ namespace Parse
         {
             lock (_sync)
             {
+                KeepSaved(key);
                 var list = _data.TryGetValue(key, out var cur) && cur is IEnumerable e && !(cur is string)
                     ? e.Cast<object>().ToList() : new List<object>();
                 list.Add(value);
@@ -89,6 +93,24 @@ namespace Parse
                     ? new FieldOp()                                  // a pending whole-value set stays one, with the new element
                     : new FieldOp { Adds = new List<object>(op?.Adds ?? new List<object>()) { value } };
             }
+        }
+
+        void KeepSaved(string key)
+        {
+            if (!_ops.ContainsKey(key)) _saved[key] = _data.TryGetValue(key, out var old) ? old : Unset;
+        }
+
+        /// <summary>Drops the unsaved changes: each dirty field gets back its value from the server.</summary>
+        public void Revert()
+        {
+            lock (_sync)
+            {
+                foreach (var key in _ops.Keys)
+                    if (_saved.TryGetValue(key, out var old) && old != Unset) _data[key] = old; else _data.Remove(key);
+                _ops.Clear();
+                _saved.Clear();
+            }
+            NotifyAllChanged();
         }
 
         // ---- save ----
@@ -159,7 +181,7 @@ namespace Parse
                 }
                 else UpdatedAt = ParseClient.DecodeDateString(json["updatedAt"]) ?? UpdatedAt;
                 foreach (var kv in sent)
-                    if (_ops.TryGetValue(kv.Key, out var cur) && cur == kv.Value) _ops.Remove(kv.Key);
+                    if (_ops.TryGetValue(kv.Key, out var cur) && cur == kv.Value) { _ops.Remove(kv.Key); _saved.Remove(kv.Key); }
             }
         }
 
@@ -210,7 +232,7 @@ namespace Parse
                     foreach (var key in _data.Keys.Where(k => !incoming.ContainsKey(k) && !_ops.ContainsKey(k)).ToList())
                         _data.Remove(key);
                 foreach (var kv in incoming)
-                    if (!_ops.ContainsKey(kv.Key)) _data[kv.Key] = kv.Value;
+                    if (!_ops.ContainsKey(kv.Key)) _data[kv.Key] = kv.Value; else _saved[kv.Key] = kv.Value;
             }
         }
 
@@ -234,6 +256,7 @@ namespace Parse
                 ObjectId = src.ObjectId; CreatedAt = src.CreatedAt; UpdatedAt = src.UpdatedAt;
                 _data = new Dictionary<string, object>(src._data);
                 foreach (var kv in src._ops) _ops[kv.Key] = kv.Value;
+                foreach (var kv in src._saved) _saved[kv.Key] = kv.Value;
             }
         }
 
@@ -327,7 +350,7 @@ namespace Parse
         {
             var type = SubclassFor(className);
             var po = type == null ? new ParseObject(className) : (ParseObject)Activator.CreateInstance(type, true);
-            lock (po._sync) po._ops.Clear(); // whatever a model's constructor set is not a change
+            lock (po._sync) { po._ops.Clear(); po._saved.Clear(); } // whatever a model's constructor set is not a change
             return po;
         }
 

@@ -131,6 +131,7 @@ namespace OBREREN.Tests
             TextScreen.Pick("Select Status", "PENDING");
             var note = Unique("Waiting for the sick note");
             TextScreen.Enter("Type your comments in here...", note);
+            Server.Offline(() => TextScreen.Tap("Apply")); // the failed save leaves nothing behind to save twice
             TextScreen.Tap("Apply");
 
             var screen = TextScreen.Render();
@@ -141,6 +142,7 @@ namespace OBREREN.Tests
             var alert = await Alert(1012);
             Assert.Equal("PENDING", alert.TicketStatus);
             Assert.Equal((note, "Mia Manager"), (alert.TicketNotes.Last().Note, alert.TicketNotes.Last().CreatedByUserName));
+            Assert.Single(alert.TicketNotes, n => n.Note == note);
             Assert.Equal("PENDING", alert.TicketUpdates.Last().NewTicketStatus);
         }
 

@@ -77,7 +77,7 @@ namespace OBREREN.Mobile.ViewModels
             }
         }        
 
-        private async Task UpdateStatus()
+        private async Task<bool> UpdateStatus()
         {
             try
             {
@@ -103,13 +103,16 @@ namespace OBREREN.Mobile.ViewModels
 
                 await DataObj.SaveAsync();
                 UserDialogs.Instance.HideLoading();
+                return true;
             }
             catch (Exception ex)
             {
+                DataObj.Revert();
                 var errorDict = new Dictionary<string, string> { { "Function", "UpdateStatus" } };
                 Crashes.TrackError(ex, errorDict);
                 UserDialogs.Instance.HideLoading();
                 UserDialogs.Instance.Alert("There was an error saving the update!", "Save Error");
+                return false;
             }
         }
         #region Commands
@@ -133,8 +136,8 @@ namespace OBREREN.Mobile.ViewModels
         {
             if (!string.IsNullOrEmpty(NewStatus) && !string.IsNullOrEmpty(NoteText))
             {
-                await UpdateStatus();
-                MessagingCenter.Send(this, "REFRESH");
+                if (await UpdateStatus())
+                    MessagingCenter.Send(this, "REFRESH");
             }
             else
             {

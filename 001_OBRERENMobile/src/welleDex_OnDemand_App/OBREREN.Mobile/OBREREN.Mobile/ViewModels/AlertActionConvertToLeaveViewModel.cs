@@ -169,7 +169,7 @@ namespace OBREREN.Mobile.ViewModels
             await attObj.SaveAsync();
         }
 
-        private async Task UpdateStatus()
+        private async Task<bool> UpdateStatus()
         {
             try
             {
@@ -182,7 +182,7 @@ namespace OBREREN.Mobile.ViewModels
                 {
                     UserDialogs.Instance.HideLoading();
                     UserDialogs.Instance.Alert("There was an error retrieving the record to convert, please contact support!", "Save Error");
-                    return;
+                    return false;
                 }
 
                 await ConvertToLeave(attObj);
@@ -209,14 +209,17 @@ namespace OBREREN.Mobile.ViewModels
                 DataObj.TicketStatus = "RESOLVED";
                 await DataObj.SaveAsync();
                 UserDialogs.Instance.HideLoading();
+                return true;
             }
             catch (Exception ex)
             {
+                DataObj.Revert();
                 var attributes = new Dictionary<string, string> { { "Function", "UpdateStatus" } };
                 Crashes.TrackError(ex, attributes);
 
                 UserDialogs.Instance.HideLoading();
                 UserDialogs.Instance.Alert("There was an error saving the update!", "Save Error");
+                return false;
             }
         }
 
@@ -237,8 +240,8 @@ namespace OBREREN.Mobile.ViewModels
         {
             if (!string.IsNullOrEmpty(LeaveStatus) && !string.IsNullOrEmpty(NoteText))
             { 
-                await UpdateStatus();
-                MessagingCenter.Send(this, "REFRESH");
+                if (await UpdateStatus())
+                    MessagingCenter.Send(this, "REFRESH");
             }
             else
             {
