@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Acr.UserDialogs;
+using Microsoft.AppCenter.Crashes;
 using welleDex.Shared.Model;
 using welleDex.Shared.DataService;
 using welleDex.Shared.Interfaces;
@@ -46,9 +48,13 @@ namespace OBREREN.Mobile.ViewModels
 
                 UserDialogs.Instance.HideLoading();
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                var attributes = new Dictionary<string, string> { { "Function", "RefreshData" } };
+                Crashes.TrackError(ex, attributes);
+
                 UserDialogs.Instance.HideLoading();
+                UserDialogs.Instance.Alert("There was an error loading the records!", "Load Error");
             }
         }
 

@@ -9,6 +9,7 @@ using welleDex.Shared.DataService;
 using welleDex.Shared.Interfaces;
 using welleDex.Shared.Model;
 using Acr.UserDialogs;
+using Microsoft.AppCenter.Crashes;
 using welleDex.Shared.Common;
 using Xamarin.Forms;
 
@@ -180,9 +181,13 @@ namespace OBREREN.Mobile.ViewModels
 
                 UserDialogs.Instance.HideLoading();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                var attributes = new Dictionary<string, string> { { "Function", "RefreshData" } };
+                Crashes.TrackError(ex, attributes);
+
                 UserDialogs.Instance.HideLoading();
+                UserDialogs.Instance.Alert("There was an error loading the records!", "Load Error");
             }
         }
 

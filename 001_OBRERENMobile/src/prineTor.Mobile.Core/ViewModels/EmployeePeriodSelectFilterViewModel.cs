@@ -6,9 +6,11 @@ using welleDex.Shared.Model;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Acr.UserDialogs;
+using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
 
 namespace OBREREN.Mobile.ViewModels
@@ -192,9 +194,13 @@ namespace OBREREN.Mobile.ViewModels
 
                 UserDialogs.Instance.HideLoading();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                var attributes = new Dictionary<string, string> { { "Function", "RefreshData" } };
+                Crashes.TrackError(ex, attributes);
+
                 UserDialogs.Instance.HideLoading();
+                UserDialogs.Instance.Alert("There was an error loading the filter selections!", "Load Error");
             }
         }
 

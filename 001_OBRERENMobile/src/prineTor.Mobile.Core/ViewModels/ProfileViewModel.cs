@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using OBREREN.Mobile.Views;
 using welleDex.Shared.Common;
@@ -10,6 +11,8 @@ using GalaSoft.MvvmLight.Command;
 using Parse;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Acr.UserDialogs;
+using Microsoft.AppCenter.Crashes;
 
 namespace OBREREN.Mobile.ViewModels
 {
@@ -135,8 +138,12 @@ namespace OBREREN.Mobile.ViewModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                var attributes = new Dictionary<string, string> { { "Function", "RefreshBusinessUnits" } };
+                Crashes.TrackError(ex, attributes);
+
+                UserDialogs.Instance.Alert("There was an error loading the business units!", "Load Error");
             }
         }
 

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Acr.UserDialogs;
+using Microsoft.AppCenter.Crashes;
 using welleDex.Shared.Common;
 using welleDex.Shared.DataService;
 using welleDex.Shared.Interfaces;
@@ -139,9 +141,13 @@ namespace OBREREN.Mobile.ViewModels
                 UserDialogs.Instance.HideLoading();
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                var attributes = new Dictionary<string, string> { { "Function", "RefreshData" } };
+                Crashes.TrackError(ex, attributes);
+
                 UserDialogs.Instance.HideLoading();
+                UserDialogs.Instance.Alert("There was an error loading the records!", "Load Error");
             }
         }
 

@@ -199,13 +199,17 @@ namespace OBREREN.Mobile.ViewModels
                 UserDialogs.Instance.HideLoading();
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                var attributes = new Dictionary<string, string> { { "Function", "RefreshAlertsList" } };
+                Crashes.TrackError(ex, attributes);
+
                 UserDialogs.Instance.HideLoading();
+                UserDialogs.Instance.Alert("There was an error loading the alerts!", "Load Error");
             }
         }
 
-        private void RefreshData(ViewQuerySelectionObject query, bool inBackground = true)
+        private async void RefreshData(ViewQuerySelectionObject query, bool inBackground = true)
         {
             try
             {
@@ -214,7 +218,7 @@ namespace OBREREN.Mobile.ViewModels
                     return;
                 }
 
-                Task.Run(async () =>
+                await Task.Run(async () =>
                 {
                     if (!inBackground)
                     {
@@ -252,8 +256,11 @@ namespace OBREREN.Mobile.ViewModels
                 });
                 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                var attributes = new Dictionary<string, string> { { "Function", "RefreshData" } };
+                Crashes.TrackError(ex, attributes);
+
                 if (!inBackground)
                 {
                     HideLoading();

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Acr.UserDialogs;
+using Microsoft.AppCenter.Crashes;
 using welleDex.Shared.DataService;
 using welleDex.Shared.Model;
 using GalaSoft.MvvmLight;
@@ -123,9 +125,13 @@ namespace OBREREN.Mobile.ViewModels.JobCards
                 UserDialogs.Instance.HideLoading();
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                var attributes = new Dictionary<string, string> { { "Function", "FetchData" } };
+                Crashes.TrackError(ex, attributes);
+
                 UserDialogs.Instance.HideLoading();
+                UserDialogs.Instance.Alert("There was an error loading the records!", "Load Error");
             }
         }
 

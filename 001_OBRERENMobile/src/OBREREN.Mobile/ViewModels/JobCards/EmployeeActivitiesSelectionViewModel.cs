@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Acr.UserDialogs;
+using Microsoft.AppCenter.Crashes;
 using welleDex.Shared.Common;
 using welleDex.Shared.DataService;
 using welleDex.Shared.Interfaces;
@@ -141,9 +143,13 @@ namespace OBREREN.Mobile.ViewModels.JobCards
                     UserDialogs.Instance.HideLoading();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                var attributes = new Dictionary<string, string> { { "Function", "RefreshData" } };
+                Crashes.TrackError(ex, attributes);
+
                 UserDialogs.Instance.HideLoading();
+                UserDialogs.Instance.Alert("There was an error loading the filter selections!", "Load Error");
             }
 
         }

@@ -5,6 +5,7 @@ using System.Linq;
 using welleDex.Shared.DataService;
 using welleDex.Shared.Model;
 using Acr.UserDialogs;
+using Microsoft.AppCenter.Crashes;
 using GalaSoft.MvvmLight;
 using Xamarin.Forms;
 using Xamarin.Essentials;
@@ -113,9 +114,13 @@ namespace OBREREN.Mobile.ViewModels.JobCards
 
                 UserDialogs.Instance.HideLoading();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                var attributes = new Dictionary<string, string> { { "Function", "FetchData" } };
+                Crashes.TrackError(ex, attributes);
+
                 UserDialogs.Instance.HideLoading();
+                UserDialogs.Instance.Alert("There was an error loading the records!", "Load Error");
             }
         }
 

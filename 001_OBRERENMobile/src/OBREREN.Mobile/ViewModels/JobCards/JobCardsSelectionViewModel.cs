@@ -4,9 +4,11 @@ using welleDex.Shared.DataService;
 using welleDex.Shared.Interfaces;
 using welleDex.Shared.Model;
 using Acr.UserDialogs;
+using Microsoft.AppCenter.Crashes;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Xamarin.Forms;
@@ -141,9 +143,13 @@ namespace OBREREN.Mobile.ViewModels.JobCards
                     UserDialogs.Instance.HideLoading();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                var attributes = new Dictionary<string, string> { { "Function", "RefreshData" } };
+                Crashes.TrackError(ex, attributes);
+
                 UserDialogs.Instance.HideLoading();
+                UserDialogs.Instance.Alert("There was an error loading the filter selections!", "Load Error");
             }
         }
         #endregion

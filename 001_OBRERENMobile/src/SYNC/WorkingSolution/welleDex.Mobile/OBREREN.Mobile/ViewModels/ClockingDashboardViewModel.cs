@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using Acr.UserDialogs;
+using Microsoft.AppCenter.Crashes;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Parse;
@@ -500,9 +501,13 @@ namespace OBREREN.Mobile.ViewModels
 
                 UserDialogs.Instance.HideLoading();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                var attributes = new Dictionary<string, string> { { "Function", "RefreshData" } };
+                Crashes.TrackError(ex, attributes);
+
                 UserDialogs.Instance.HideLoading();
+                UserDialogs.Instance.Alert("There was an error loading the records!", "Load Error");
             }
         }
 
