@@ -656,7 +656,7 @@ namespace OBREREN.Mobile.ViewModels
 
             EmployeesFromOtherBusinessUnitCount = EmployeesFromOtherBusinessUnit.Count;
             EmployeesClockedInActiveCount = EmployeesClockedInActive.Count;
-            EmployeesClockedCount = EmployeesClocked.Count - EmployeesClockedInActiveCount - EmployeesFromOtherBusinessUnitCount;
+            EmployeesClockedCount = EmployeesClocked.Count - EmployeesClockedInActiveCount - EmployeesFromOtherBusinessUnit.Count(e => e.ActiveEmployee);
             EmployeesNotClockedCount = EmployeesNotClocked.Count;
             EmployeesClockingNotRequiredCount = EmployeesClockingNotRequired.Count;
             EmployeeTotalCount = EmployeesClockedCount + EmployeesNotClockedCount + EmployeesClockedInActiveCount + EmployeesClockingNotRequiredCount;
