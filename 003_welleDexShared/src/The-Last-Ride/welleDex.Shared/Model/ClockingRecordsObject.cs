@@ -217,7 +217,7 @@ namespace welleDex.Shared.Model
             ? ((DateTime) ScannedDateTime)
             .ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture) : "";
         
-        public bool ScannedOnMatchingBusinessUnit => DeviceAssetNameWithBu == "<manual>" || BusinessUnit.ObjectId == DeviceUsed.BusinessUnit.ObjectId;
+        public bool ScannedOnMatchingBusinessUnit => DeviceAssetNameWithBu == "<manual>" || BusinessUnit?.ObjectId == DeviceUsed.BusinessUnit.ObjectId;
 
         public string ModeTextColor => ScannedMode switch
         {
@@ -228,7 +228,7 @@ namespace welleDex.Shared.Model
             _ => "#000000"
         };
 
-        public bool IsInActiveClocking => !Employee.ActiveEmployee;
+        public bool IsInActiveClocking => Employee != null && !Employee.ActiveEmployee;
         
         
         public string ScannedDayOfWeek => ScannedDateTime != null && ((DateTime) ScannedDateTime).ToUniversalTime() != DateTime.MinValue 
