@@ -14,6 +14,8 @@ namespace OBREREN.Tests
         static T Pointer<T>(string className, string id) where T : ParseObject
             => (T)ParseObject.CreateWithoutData(className, id);
 
+        static DateTime Utc(int month, int day, int hour) => new DateTime(2024, month, day, hour, 0, 0, DateTimeKind.Utc);
+
         [Fact]
         public void ClockingRecordWithoutItsBusinessUnitOrEmployee()
         {
@@ -21,6 +23,26 @@ namespace OBREREN.Tests
             var record = new ClockingRecordsObject { DeviceUsed = device };
             Assert.False(record.ScannedOnMatchingBusinessUnit);
             Assert.False(record.IsInActiveClocking);
+        }
+
+        [Fact]
+        public void JobCardSchedulerAndMandays()
+        {
+            var card = new JobCardsObject { ExpectedEndDate = new DateTime(2024, 1, 10) };
+            Assert.Equal(new DateTime(2024, 1, 10, 23, 59, 59, 999), card.SchedulerEndTime);
+            Assert.Null(card.SchedulerResourceId);
+
+            // one employee on two activities on one day: 50 of the 50 expected of the first is one manday
+            var employee = Pointer<EmployeeObject>("Employee", "E1");
+            var (first, second) = (Pointer<JobActivitiesObject>("JobActivities", "A1"), Pointer<JobActivitiesObject>("JobActivities", "A2"));
+            foreach (var activity in new[] { first, second })
+                (activity.Quantity, activity.UseQtyManday) = (100, true);
+            card.EmployeeActivitiesRecords = new List<EmployeeActivityObject>
+            {
+                new EmployeeActivityObject { Employee = employee, JobActivity = first, StartDateTime = Utc(1, 8, 8), ActualQuantity = 50 },
+                new EmployeeActivityObject { Employee = employee, JobActivity = second, StartDateTime = Utc(1, 8, 12), ActualQuantity = 25 },
+            };
+            Assert.Equal(new[] { 1.0, 0.5 }, card.EmployeeStatusCollection.Select(s => s.ActualMandays));
         }
     }
 }

@@ -529,7 +529,7 @@ namespace welleDex.Shared.Model
                                     // Get actual qty per day eg. 100m / 6 = 16.6m
                                     // Then Actual qty/16.66 = 30 / 16.6 = 1.8
                                     expectedMandays = (double)((double)1 / (double)qtyActThisDay);
-                                    actualMandays = (double)actualQty / ((double)expectedQty / (double)qtyActThisDay);
+                                    actualMandays = (double)actualQty / (double)expectedQty;
                                 } else {
                                     expectedMandays = (double)((double)1 / (double)qtyActThisDay);
                                     actualMandays = (double)((double)1 / (double)qtyActThisDay);
@@ -618,7 +618,7 @@ namespace welleDex.Shared.Model
 
         public virtual DateTime SchedulerEndTime
         {
-            get { return new DateTime(ExpectedEndDate.Year, ExpectedEndDate.Month, ExpectedEndDate.Day, 11, 59, 59, 999, DateTimeKind.Local); }
+            get { return new DateTime(ExpectedEndDate.Year, ExpectedEndDate.Month, ExpectedEndDate.Day, 23, 59, 59, 999, DateTimeKind.Local); }
         }
 
         public virtual string SchedulerSubject
@@ -679,7 +679,7 @@ namespace welleDex.Shared.Model
 
         public virtual string SchedulerResourceId //ok
         {
-            get { return BusinessUnit.ObjectId; }
+            get { return BusinessUnit?.ObjectId; }
         }
     }
 }
