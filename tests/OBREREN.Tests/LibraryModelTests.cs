@@ -14,6 +14,27 @@ namespace OBREREN.Tests
         static T Pointer<T>(string className, string id) where T : ParseObject
             => (T)ParseObject.CreateWithoutData(className, id);
 
+        // 8 hours and an hour's break, Monday to Friday; overtime types named after their day
+        static EmployeeWorkScheduleObject Schedule() => new EmployeeWorkScheduleObject
+        {
+            NormalHours = 8, BreakMinutes = 60,
+            NormalDayMonday = true, NormalDayTuesday = true, NormalDayWednesday = true, NormalDayThursday = true, NormalDayFriday = true,
+            OvertimeTypeFriday = new OvertimeTypeObject { Name = "Friday" },
+            OvertimeTypeSaturday = new OvertimeTypeObject { Name = "Saturday" },
+            OvertimeTypeSunday = new OvertimeTypeObject { Name = "Sunday" },
+        };
+
+        // a shift clocked on and off at these UTC times
+        static AttendanceRecordObject Shift(DateTime on, DateTime off) => new AttendanceRecordObject
+        {
+            WorkSchedule = Schedule(), StartDateTime = on, EndDateTime = off,
+            ClockingRecords = new List<ClockingRecordsObject>
+            {
+                new ClockingRecordsObject { ScannedMode = "CLOCK-ON", ScannedDateTime = on },
+                new ClockingRecordsObject { ScannedMode = "CLOCK-OFF", ScannedDateTime = off },
+            },
+        };
+
         static DateTime Utc(int month, int day, int hour) => new DateTime(2024, month, day, hour, 0, 0, DateTimeKind.Utc);
 
         [Fact]
@@ -43,6 +64,17 @@ namespace OBREREN.Tests
                 new EmployeeActivityObject { Employee = employee, JobActivity = second, StartDateTime = Utc(1, 8, 12), ActualQuantity = 25 },
             };
             Assert.Equal(new[] { 1.0, 0.5 }, card.EmployeeStatusCollection.Select(s => s.ActualMandays));
+        }
+
+        [Fact]
+        public void AttendanceHoursWithoutClockingsOrSchedule()
+        {
+            var record = Shift(Utc(1, 8, 8), Utc(1, 8, 17));
+            record.ClockingRecords = null;
+            Assert.Equal(0, record.HoursWorked);
+
+            var unscheduled = new AttendanceRecordObject { StartDateTime = Utc(1, 8, 8), EndDateTime = Utc(1, 8, 17) };
+            Assert.Equal((false, false), (unscheduled.IsNormalDayForStart, unscheduled.IsNormalDayForEnd));
         }
     }
 }

@@ -247,8 +247,8 @@ namespace welleDex.Shared.Model
         }
         public string ManDaysWorkedText { get { return string.Format("{0:N2}", ManDaysWorked); } }
 
-        public bool IsNormalDayForStart { get { return StartDate != DateTime.MinValue ? IsNormalWorkingDayForDayOfWeek(1, StartDate.DayOfWeek) : false; } }
-        public bool IsNormalDayForEnd { get { return EndDate != DateTime.MinValue ? IsNormalWorkingDayForDayOfWeek(2, EndDate.DayOfWeek) : false; } }
+        public bool IsNormalDayForStart { get { return StartDate != DateTime.MinValue && WorkSchedule != null ? IsNormalWorkingDayForDayOfWeek(1, StartDate.DayOfWeek) : false; } }
+        public bool IsNormalDayForEnd { get { return EndDate != DateTime.MinValue && WorkSchedule != null ? IsNormalWorkingDayForDayOfWeek(2, EndDate.DayOfWeek) : false; } }
         private bool IsNormalWorkingDayForDayOfWeek(int timeFlag, DayOfWeek day)
         {
             bool normalDay = true;
@@ -815,7 +815,7 @@ namespace welleDex.Shared.Model
         {
             //First sum up the tracking
             double trackSeconds = 0;
-            List<ClockingRecordsObject> records = ClockingRecords.Where(c => (c.ScannedDateTime) >= startTime && (c.ScannedDateTime) <= endTime && (c.ScannedMode == "CLOCK-ON" || c.ScannedMode == "CLOCK-OFF")).OrderBy(c => c.ScannedDateTime).ToList();
+            List<ClockingRecordsObject> records = ClockingRecords == null ? new List<ClockingRecordsObject>() : ClockingRecords.Where(c => (c.ScannedDateTime) >= startTime && (c.ScannedDateTime) <= endTime && (c.ScannedMode == "CLOCK-ON" || c.ScannedMode == "CLOCK-OFF")).OrderBy(c => c.ScannedDateTime).ToList();
 
             DateTime last = DateTime.MinValue;
             bool flag1 = false;
