@@ -67,6 +67,13 @@ namespace OBREREN.Tests
         }
 
         [Fact]
+        public void ActivityWithoutRatesCodeHasNoMeasurement()
+        {
+            var activity = new EmployeeActivityObject { JobActivity = new JobActivitiesObject() };
+            Assert.Equal("", activity.ActivityRatesCodeMeasurement);
+        }
+
+        [Fact]
         public void AttendanceHoursWithoutClockingsOrSchedule()
         {
             var record = Shift(Utc(1, 8, 8), Utc(1, 8, 17));

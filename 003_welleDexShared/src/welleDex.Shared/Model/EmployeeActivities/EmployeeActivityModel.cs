@@ -220,7 +220,7 @@ namespace welleDex.Shared.Model
         {
             get
             {
-                return JobActivity == null ? "" : JobActivity.RatesCode.MeasurementType;
+                return JobActivity?.RatesCode == null ? "" : JobActivity.RatesCode.MeasurementType;
             }
         }
         public string ActivityRatesCodePayRateText
