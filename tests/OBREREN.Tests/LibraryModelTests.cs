@@ -74,6 +74,22 @@ namespace OBREREN.Tests
         }
 
         [Fact]
+        public void UnsetOrClearedDatesReadAsNone()
+        {
+            var period = new FinancialPeriodObject();
+            Assert.Equal((null, null, 0), (period.StartDate, period.EndDate, period.NumberOfWeekDays));
+            var leave = new EmployeeLeaveObject { StartDate = new DateTime(2024, 1, 8) };
+            Assert.Equal((new DateTime(2024, 1, 8), null), (leave.StartDate, leave.EndDate));
+            Assert.Null(new EmployeeLeaveObject().StartDate);
+
+            // the stored (encrypted) dates go when they are cleared
+            var employee = new EmployeeObject { EmployeeIv = "iv", EmployeeField2 = "dob", EmployeeField12 = "spouse", EmployeeField14 = "child" };
+            (employee.DateOfBirth, employee.SpouseDob, employee.Child1Dob) = (null, null, null);
+            Assert.Equal((null, null, null), (employee.EmployeeField2, employee.EmployeeField12, employee.EmployeeField14));
+            Assert.Null(employee.DateOfBirth);
+        }
+
+        [Fact]
         public void AttendanceHoursWithoutClockingsOrSchedule()
         {
             var record = Shift(Utc(1, 8, 8), Utc(1, 8, 17));

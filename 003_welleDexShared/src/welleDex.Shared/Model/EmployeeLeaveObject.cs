@@ -54,13 +54,13 @@ namespace welleDex.Shared.Model
         [ParseFieldName("StartDate")]
         public DateTime? StartDate
         {
-            get { return GetProperty<DateTime>(nameof(StartDate)); }
+            get { return GetProperty<DateTime?>(nameof(StartDate)); }
             set { SetProperty(value, nameof(StartDate)); }
         }
         [ParseFieldName("EndDate")]
         public DateTime? EndDate
         {
-            get { return GetProperty<DateTime>(nameof(EndDate)); }
+            get { return GetProperty<DateTime?>(nameof(EndDate)); }
             set { SetProperty(value, nameof(EndDate)); }
         }
         [ParseFieldName("LeaveCategory")]

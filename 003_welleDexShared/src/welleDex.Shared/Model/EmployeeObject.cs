@@ -178,6 +178,8 @@ namespace welleDex.Shared.Model
 					string plainText = d.ToString ("yyyyMMdd");
 					EmployeeField2 = cryptLib.encrypt(plainText, key, EmployeeIv);
 				}
+				else
+					EmployeeField2 = null;
 			}
 		}
 		public string DateOfBirthString {
@@ -876,6 +878,8 @@ namespace welleDex.Shared.Model
 					string plainText = d.ToString ("yyyyMMdd");
 					EmployeeField12 = cryptLib.encrypt(plainText, key, EmployeeIv);
 				}
+				else
+					EmployeeField12 = null;
 			}
 		}
 
@@ -903,6 +907,8 @@ namespace welleDex.Shared.Model
 					string plainText = d.ToString ("yyyyMMdd");
 					EmployeeField13 = cryptLib.encrypt(plainText, key, EmployeeIv);
 				}
+				else
+					EmployeeField13 = null;
 			}
 		}
 
@@ -936,6 +942,8 @@ namespace welleDex.Shared.Model
 					string plainText = d.ToString ("yyyyMMdd");
 					EmployeeField14 = cryptLib.encrypt(plainText, key, EmployeeIv);
 				}
+				else
+					EmployeeField14 = null;
 			}
 		}
 
@@ -969,6 +977,8 @@ namespace welleDex.Shared.Model
 					string plainText = d.ToString ("yyyyMMdd");
 					EmployeeField15 = cryptLib.encrypt(plainText, key, EmployeeIv);
 				}
+				else
+					EmployeeField15 = null;
 			}
 		}
 
@@ -1002,6 +1012,8 @@ namespace welleDex.Shared.Model
 					string plainText = d.ToString ("yyyyMMdd");
 					EmployeeField16 = cryptLib.encrypt(plainText, key, EmployeeIv);
 				}
+				else
+					EmployeeField16 = null;
 			}
 		}
 
@@ -1035,6 +1047,8 @@ namespace welleDex.Shared.Model
 					string plainText = d.ToString ("yyyyMMdd");
 					EmployeeField17 = cryptLib.encrypt(plainText, key, EmployeeIv);
 				}
+				else
+					EmployeeField17 = null;
 			}
 		}
 
@@ -1068,6 +1082,8 @@ namespace welleDex.Shared.Model
 					string plainText = d.ToString ("yyyyMMdd");
 					EmployeeField18 = cryptLib.encrypt(plainText, key, EmployeeIv);
 				}
+				else
+					EmployeeField18 = null;
 			}
 		}
 
@@ -1101,6 +1117,8 @@ namespace welleDex.Shared.Model
 					string plainText = d.ToString ("yyyyMMdd");
 					EmployeeField19 = cryptLib.encrypt(plainText, key, EmployeeIv);
 				}
+				else
+					EmployeeField19 = null;
 			}
 		}
 

@@ -28,14 +28,14 @@ namespace welleDex.Shared.Model
         [ParseFieldName("StartDate")]//important note: all dates from cloud to be treated as in UTC timezone
         public DateTime? StartDate
         {
-            get { return GetProperty<DateTime>().ToLocalTime().Date; }
+            get { return GetProperty<DateTime?>()?.ToLocalTime().Date; }
             set { SetProperty<DateTime?>(value); }
         }
 
         [ParseFieldName("EndDate")]//important note: all dates from cloud to be treated as in UTC timezone
         public DateTime? EndDate
         {
-            get { return GetProperty<DateTime>().ToLocalTime(); }
+            get { return GetProperty<DateTime?>()?.ToLocalTime(); }
             set { SetProperty<DateTime?>(value); }
         }
 
