@@ -14,6 +14,16 @@ namespace OBREREN.Tests
         static T Pointer<T>(string className, string id) where T : ParseObject
             => (T)ParseObject.CreateWithoutData(className, id);
 
+        // runs the check with the machine's local time zone set to zone
+        static void InTimeZone(string zone, Action check)
+        {
+            var before = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+            try { check(); }
+            finally { Environment.SetEnvironmentVariable("TZ", before); TimeZoneInfo.ClearCachedData(); }
+        }
+
         // 8 hours and an hour's break, Monday to Friday; overtime types named after their day
         static EmployeeWorkScheduleObject Schedule() => new EmployeeWorkScheduleObject
         {
@@ -98,6 +108,24 @@ namespace OBREREN.Tests
 
             var unscheduled = new AttendanceRecordObject { StartDateTime = Utc(1, 8, 8), EndDateTime = Utc(1, 8, 17) };
             Assert.Equal((false, false), (unscheduled.IsNormalDayForStart, unscheduled.IsNormalDayForEnd));
+        }
+
+        [Fact]
+        public void AttendanceHoursAndOvertimeTypeGoByTheLocalDay()
+        {
+            InTimeZone("Pacific/Auckland", () =>
+            {
+                // Monday 08:00-19:00 local began on Sunday in UTC: 8 normal hours, 11 less 8 and the break overtime
+                var monday = Shift(Utc(1, 7, 19), Utc(1, 8, 6));
+                Assert.Equal((8.0, 2.0), (monday.HoursNormalTime, monday.HoursOvertime));
+                // Sunday 08:00-19:00 local began on Saturday in UTC
+                Assert.Equal("Sunday", Shift(Utc(1, 13, 19), Utc(1, 14, 6)).OvertimeType);
+            });
+            InTimeZone("America/New_York", () =>
+            {
+                // Friday 19:00 to Saturday 06:00 local, all on Saturday in UTC: the overtime is Saturday's
+                Assert.Equal("Saturday", Shift(Utc(1, 13, 0), Utc(1, 13, 11)).OvertimeType);
+            });
         }
     }
 }

@@ -470,7 +470,7 @@ namespace welleDex.Shared.Model
             double shiftTimeTolerance = WorkSchedule.ClockingTolerance > 0 ? WorkSchedule.ClockingTolerance * 60 : 0;
             double secondsForShiftWithTolerance = secondsForShiftTime + (shiftTimeTolerance * 2);
 
-            if (StartDate.DayOfWeek == EndDate.DayOfWeek)
+            if (startTime.DayOfWeek == endTime.DayOfWeek)
             {
                 if (String.IsNullOrEmpty(WorkSchedule.ExpectedTimeTolerance) || WorkSchedule.ExpectedTimeTolerance.ToLower() == "clocking" 
                     || (WorkSchedule.ExpectedTimeTolerance.ToLower() == "specified" && WorkSchedule.ExpectedStartTime.GetValueOrDefault() == DateTime.MinValue))
@@ -889,7 +889,7 @@ namespace welleDex.Shared.Model
                     return WorkSchedule.OvertimeTypePublicHoliday;
             }
 
-            var day = timeFlag == 1 ? StartDate.DayOfWeek : EndDate.DayOfWeek;
+            var day = timeFlag == 1 ? StartDateTimeLocal.DayOfWeek : EndDateTimeLocal.DayOfWeek;
             switch (day)
             {
                 case DayOfWeek.Monday:
@@ -953,13 +953,13 @@ namespace welleDex.Shared.Model
             {
                 if (HoursOvertime > 0)
                 {
-                    if (IsNormalWorkingDayForDayOfWeek(1, StartDate.DayOfWeek))
+                    if (IsNormalWorkingDayForDayOfWeek(1, StartDateTimeLocal.DayOfWeek))
                     {
-                        if (IsNormalWorkingDayForDayOfWeek(2, EndDate.DayOfWeek))
+                        if (IsNormalWorkingDayForDayOfWeek(2, EndDateTimeLocal.DayOfWeek))
                             return OvertimeTypePahName(2);
                     }
 
-                    if (IsNormalWorkingDayForDayOfWeek(1, StartDate.DayOfWeek) && !IsNormalWorkingDayForDayOfWeek(2, EndDate.DayOfWeek))
+                    if (IsNormalWorkingDayForDayOfWeek(1, StartDateTimeLocal.DayOfWeek) && !IsNormalWorkingDayForDayOfWeek(2, EndDateTimeLocal.DayOfWeek))
                         return OvertimeTypePahName(2);
 
                     return OvertimeTypePahName(1);
@@ -974,13 +974,13 @@ namespace welleDex.Shared.Model
             {
                 if (HoursOvertime > 0)
                 {
-                    if (IsNormalWorkingDayForDayOfWeek(1, StartDate.DayOfWeek))
+                    if (IsNormalWorkingDayForDayOfWeek(1, StartDateTimeLocal.DayOfWeek))
                     {
-                        if (IsNormalWorkingDayForDayOfWeek(2, EndDate.DayOfWeek))
+                        if (IsNormalWorkingDayForDayOfWeek(2, EndDateTimeLocal.DayOfWeek))
                             return OvertimeTypeName(2);
                     }
 
-                    if (IsNormalWorkingDayForDayOfWeek(1, StartDate.DayOfWeek) && !IsNormalWorkingDayForDayOfWeek(2, EndDate.DayOfWeek))
+                    if (IsNormalWorkingDayForDayOfWeek(1, StartDateTimeLocal.DayOfWeek) && !IsNormalWorkingDayForDayOfWeek(2, EndDateTimeLocal.DayOfWeek))
                         return OvertimeTypeName(2);
 
                     string startName = OvertimeTypeName(1);
