@@ -102,11 +102,11 @@ namespace welleDex.Shared.Common
 
     public int BusinessUnitCountAll { get; set; }
 
-    public void LoginAddHistory(string deviceName, string deviceType, string appVersion)
+    public async void LoginAddHistory(string deviceName, string deviceType, string appVersion)
     {
       try
       {
-        new Model.UserLoginHistoryObject()
+        await new Model.UserLoginHistoryObject()
         {
           BaseClientCompany = this.UserClientCompany,
           LoginUser = ParseUser.CurrentUser,

@@ -208,12 +208,12 @@ namespace welleDex.Shared.Model
                 : "";
 
         public string PreviousUpdatedByUserName =>
-            TicketUpdates != null && TicketUpdates.Count > 2
+            TicketUpdates != null && TicketUpdates.Count > 1
                 ? TicketUpdates[TicketUpdates.Count - 2].ModifiedByUserName
                 : "";
 
         public string PreviousUpdatedDateString =>
-            TicketUpdates != null && TicketUpdates.Count > 2 
+            TicketUpdates != null && TicketUpdates.Count > 1 
                 ? TicketUpdates[TicketUpdates.Count - 2].CreatedAtText
                 : "";
 
@@ -230,17 +230,17 @@ namespace welleDex.Shared.Model
         public string LastNoteLine => TicketNotes != null && TicketNotes.Count > 0
             ? TicketNotes[TicketNotes.Count - 1].Note?.Replace("\n", " ").Replace("\r", " ") ?? "": "";
 
-        public string PreviousNote => TicketNotes != null && TicketNotes.Count > 2
+        public string PreviousNote => TicketNotes != null && TicketNotes.Count > 1
             ? TicketNotes[TicketNotes.Count - 2].Note ?? "": "";
 
-        public string PreviousNoteLine => TicketNotes != null && TicketNotes.Count > 2
+        public string PreviousNoteLine => TicketNotes != null && TicketNotes.Count > 1
             ? TicketNotes[TicketNotes.Count - 2].Note?.Replace("\n", " ").Replace("\r", " ") ?? "": "";
 
-        public string PreviousNoteByUserName => TicketNotes != null && TicketNotes.Count > 2
+        public string PreviousNoteByUserName => TicketNotes != null && TicketNotes.Count > 1
             ? TicketNotes[TicketNotes.Count - 2].CreatedByUserName : "";
 
         public string PreviousNoteDateString =>
-            TicketNotes != null && TicketNotes.Count > 2 ? TicketNotes[TicketNotes.Count - 2].CreatedAtText : "";
+            TicketNotes != null && TicketNotes.Count > 1 ? TicketNotes[TicketNotes.Count - 2].CreatedAtText : "";
 
         public int NoteCount => TicketNotes != null && TicketNotes.Count > 0 ? TicketNotes.Count : 0;
         #endregion

@@ -61,7 +61,7 @@ namespace welleDex.Shared.Model
         [ParseFieldName("LastSeenDate")]
         public DateTime? LastSeenDate
         {
-            get => GetProperty<DateTime>().ToLocalTime();
+            get => GetProperty<DateTime?>()?.ToLocalTime();
             set => SetProperty<DateTime?>(value);
         }
     }
