@@ -256,6 +256,14 @@ namespace OBREREN.Tests
             Assert.All(summary, s => Assert.Equal(s.DaysTotal, s.AttendanceRecords.Count));
             Assert.Equal(1, summary.Single(s => s.Employee.EmployeeNumber == "E003").DaysSick);
             Assert.Equal(1, summary.Single(s => s.Employee.EmployeeNumber == "E007").DaysLeave);
+            // the weekdays worked go by the local day: in Los Angeles Sipho's shift of 07:58 UTC began the evening before
+            LibraryModelTests.InTimeZone("America/Los_Angeles", () =>
+            {
+                var sipho = new AttendanceSummaryDataService().GetAllRecords(Query()).GetAwaiter().GetResult().Single(s => s.Employee.EmployeeNumber == "E001");
+                var days = sipho.AttendanceRecords.Where(a => a.AttendanceType != "LEAVE").Select(a => a.StartDateTime.ToLocalTime().DayOfWeek).ToList();
+                Assert.Equal(Enum.GetValues<DayOfWeek>().Select(d => (double)days.Count(x => x == d)),
+                    new[] { sipho.SundaysWorked, sipho.MondaysWorked, sipho.TuesdaysWorked, sipho.WednesdaysWorked, sipho.ThursdaysWorked, sipho.FridaysWorked, sipho.SaturdaysWorked });
+            });
 
             var leave = new EmployeeLeaveDataService();
             Assert.Contains(await leave.GetAllRecords(Query()), l => l.Employee.EmployeeNumber == "E002" && l.Status == "PENDING");

@@ -15,7 +15,7 @@ namespace OBREREN.Tests
             => (T)ParseObject.CreateWithoutData(className, id);
 
         // runs the check with the machine's local time zone set to zone
-        static void InTimeZone(string zone, Action check)
+        internal static void InTimeZone(string zone, Action check)
         {
             var before = Environment.GetEnvironmentVariable("TZ");
             Environment.SetEnvironmentVariable("TZ", zone);
@@ -77,10 +77,11 @@ namespace OBREREN.Tests
         }
 
         [Fact]
-        public void ActivityWithoutRatesCodeHasNoMeasurement()
+        public void ActivitiesWithoutRatesCodeHaveNoMeasurement()
         {
             var activity = new EmployeeActivityObject { JobActivity = new JobActivitiesObject() };
             Assert.Equal("", activity.ActivityRatesCodeMeasurement);
+            Assert.Equal("", new JobCardsActivityObject { JobActivity = new JobActivitiesObject() }.ActivityRatesCodeMeasurement);
         }
 
         [Fact]
@@ -118,6 +119,7 @@ namespace OBREREN.Tests
                 // Monday 08:00-19:00 local began on Sunday in UTC: 8 normal hours, 11 less 8 and the break overtime
                 var monday = Shift(Utc(1, 7, 19), Utc(1, 8, 6));
                 Assert.Equal((8.0, 2.0), (monday.HoursNormalTime, monday.HoursOvertime));
+                Assert.True(monday.IsNormalDayForStart);
                 // Sunday 08:00-19:00 local began on Saturday in UTC
                 Assert.Equal("Sunday", Shift(Utc(1, 13, 19), Utc(1, 14, 6)).OvertimeType);
             });

@@ -61,14 +61,14 @@ namespace welleDex.Shared.DataService
                     newSummaryRecord.ClockingCount = ratesCodeRecords.Sum(c => c.ClockingCount);
                     newSummaryRecord.TotalClockedHours = ratesCodeRecords.Sum(cl => cl.HoursClocked);
 
-                    newSummaryRecord.SaturdaysWorked = ratesCodeRecords.Count(a => a.AttendanceType != "LEAVE" && a.StartDate.DayOfWeek == DayOfWeek.Saturday);
-                    newSummaryRecord.SundaysWorked = ratesCodeRecords.Count(a => a.AttendanceType != "LEAVE" && a.StartDate.DayOfWeek == DayOfWeek.Sunday);
+                    newSummaryRecord.SaturdaysWorked = ratesCodeRecords.Count(a => a.AttendanceType != "LEAVE" && a.StartDateTimeLocal.DayOfWeek == DayOfWeek.Saturday);
+                    newSummaryRecord.SundaysWorked = ratesCodeRecords.Count(a => a.AttendanceType != "LEAVE" && a.StartDateTimeLocal.DayOfWeek == DayOfWeek.Sunday);
 
-                    newSummaryRecord.MondaysWorked = ratesCodeRecords.Count(a => a.AttendanceType != "LEAVE" && a.StartDate.DayOfWeek == DayOfWeek.Monday);
-                    newSummaryRecord.TuesdaysWorked = ratesCodeRecords.Count(a => a.AttendanceType != "LEAVE" && a.StartDate.DayOfWeek == DayOfWeek.Tuesday);
-                    newSummaryRecord.WednesdaysWorked = ratesCodeRecords.Count(a => a.AttendanceType != "LEAVE" && a.StartDate.DayOfWeek == DayOfWeek.Wednesday);
-                    newSummaryRecord.ThursdaysWorked = ratesCodeRecords.Count(a => a.AttendanceType != "LEAVE" && a.StartDate.DayOfWeek == DayOfWeek.Thursday);
-                    newSummaryRecord.FridaysWorked = ratesCodeRecords.Count(a => a.AttendanceType != "LEAVE" && a.StartDate.DayOfWeek == DayOfWeek.Friday);
+                    newSummaryRecord.MondaysWorked = ratesCodeRecords.Count(a => a.AttendanceType != "LEAVE" && a.StartDateTimeLocal.DayOfWeek == DayOfWeek.Monday);
+                    newSummaryRecord.TuesdaysWorked = ratesCodeRecords.Count(a => a.AttendanceType != "LEAVE" && a.StartDateTimeLocal.DayOfWeek == DayOfWeek.Tuesday);
+                    newSummaryRecord.WednesdaysWorked = ratesCodeRecords.Count(a => a.AttendanceType != "LEAVE" && a.StartDateTimeLocal.DayOfWeek == DayOfWeek.Wednesday);
+                    newSummaryRecord.ThursdaysWorked = ratesCodeRecords.Count(a => a.AttendanceType != "LEAVE" && a.StartDateTimeLocal.DayOfWeek == DayOfWeek.Thursday);
+                    newSummaryRecord.FridaysWorked = ratesCodeRecords.Count(a => a.AttendanceType != "LEAVE" && a.StartDateTimeLocal.DayOfWeek == DayOfWeek.Friday);
 
                     newSummaryRecord.HolidaysWorked = ratesCodeRecords.Count(a => a.AttendanceType != "LEAVE" && a.FlaggedPublicHoliday > 0);
 

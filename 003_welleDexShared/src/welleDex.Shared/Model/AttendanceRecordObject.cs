@@ -247,8 +247,8 @@ namespace welleDex.Shared.Model
         }
         public string ManDaysWorkedText { get { return string.Format("{0:N2}", ManDaysWorked); } }
 
-        public bool IsNormalDayForStart { get { return StartDate != DateTime.MinValue && WorkSchedule != null ? IsNormalWorkingDayForDayOfWeek(1, StartDate.DayOfWeek) : false; } }
-        public bool IsNormalDayForEnd { get { return EndDate != DateTime.MinValue && WorkSchedule != null ? IsNormalWorkingDayForDayOfWeek(2, EndDate.DayOfWeek) : false; } }
+        public bool IsNormalDayForStart { get { return StartDate != DateTime.MinValue && WorkSchedule != null ? IsNormalWorkingDayForDayOfWeek(1, StartDateTimeLocal.DayOfWeek) : false; } }
+        public bool IsNormalDayForEnd { get { return EndDate != DateTime.MinValue && WorkSchedule != null ? IsNormalWorkingDayForDayOfWeek(2, EndDateTimeLocal.DayOfWeek) : false; } }
         private bool IsNormalWorkingDayForDayOfWeek(int timeFlag, DayOfWeek day)
         {
             bool normalDay = true;

@@ -63,7 +63,7 @@ namespace welleDex.Shared.Model
             get
             {
                 if (JobActivity == null) return "";
-                return JobActivity.RatesCode.MeasurementType;
+                return JobActivity.RatesCode == null ? "" : JobActivity.RatesCode.MeasurementType;
             }
         }
 
