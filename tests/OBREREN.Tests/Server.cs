@@ -14,11 +14,11 @@ namespace OBREREN.Tests
         public const string Manager = "manager", ManagerPassword = "manager123";
         public const string Disabled = "disabled", DisabledPassword = "disabled123";
 
-        static Server()
-        {
-            ParseClient.Initialize(Environment.GetEnvironmentVariable("PARSE_APP_ID") ?? "OBREREN",
+        static Server() => Connect();
+
+        static void Connect()
+            => ParseClient.Initialize(Environment.GetEnvironmentVariable("PARSE_APP_ID") ?? "OBREREN",
                 Environment.GetEnvironmentVariable("PARSE_SERVER_URL") ?? "http://localhost:61337/parse");
-        }
 
         public static void Use() { }
 
@@ -27,11 +27,7 @@ namespace OBREREN.Tests
         {
             ParseClient.Initialize("OBREREN", "http://127.0.0.1:1/parse");
             try { action(); }
-            finally
-            {
-                ParseClient.Initialize(Environment.GetEnvironmentVariable("PARSE_APP_ID") ?? "OBREREN",
-                    Environment.GetEnvironmentVariable("PARSE_SERVER_URL") ?? "http://localhost:61337/parse");
-            }
+            finally { Connect(); }
         }
 
         // signs in through UserAccess as the library's callers do
