@@ -561,7 +561,7 @@ namespace OBREREN.Mobile.ViewModels
                     else
                     {
                         var needed = new[] { "Read", "Update", "Delete" };
-                        BusinessUnitsList = new ObservableCollection<BusinessUnitObject>(from r in UserAccess.Instance.AllowedBusinessUnitsPermissionsForCurrentCompany where needed.Contains(r.DashboardClockingAccess) select r.BusinessUnit into b select b into s orderby s.BUName select s);
+                        BusinessUnitsList = new ObservableCollection<BusinessUnitObject>(from r in UserAccess.Instance.AllowedBusinessUnitsPermissionsForCurrentCompany where needed.Contains(r.DashboardClockingAccess) select r.BusinessUnit into s orderby s.BUName select s);
                         
                         if (BusinessUnitsList.Count > 0)
                         {
@@ -636,15 +636,15 @@ namespace OBREREN.Mobile.ViewModels
 
             EmployeesClocked = new ObservableCollection<EmployeeObject>(from t2 in EmployeeRecords where DistinctClockingRecords.Any(t1 => t2.ObjectId == t1.Employee.ObjectId) select t2);
 
-            var employeesTemp = new ObservableCollection<EmployeeObject>(from y in EmployeeRecords where y.ClockingNotRequired == false && y.WorkScheduleClockingNotRequired == false select y);
+            var employeeRecordsForClocking = new ObservableCollection<EmployeeObject>(from y in EmployeeRecords where y.ClockingNotRequired == false && y.WorkScheduleClockingNotRequired == false select y);
             ObservableCollection<EmployeeObject> employees;
             if (ClockingQuery?.FilterStartDate.GetValueOrDefault().DayOfWeek == DayOfWeek.Saturday || ClockingQuery?.FilterStartDate.GetValueOrDefault().DayOfWeek == DayOfWeek.Sunday)
             {
-                employees = ClockingQuery.FilterStartDate.GetValueOrDefault().DayOfWeek == DayOfWeek.Saturday ? new ObservableCollection<EmployeeObject>(from s in employeesTemp where s.WorkSchedule.NormalDaySaturday select s) : new ObservableCollection<EmployeeObject>(from s in employeesTemp where s.WorkSchedule.NormalDaySunday select s);
+                employees = ClockingQuery.FilterStartDate.GetValueOrDefault().DayOfWeek == DayOfWeek.Saturday ? new ObservableCollection<EmployeeObject>(from s in employeeRecordsForClocking where s.WorkSchedule.NormalDaySaturday select s) : new ObservableCollection<EmployeeObject>(from s in employeeRecordsForClocking where s.WorkSchedule.NormalDaySunday select s);
             }
             else
             {
-                employees = new ObservableCollection<EmployeeObject>(employeesTemp);
+                employees = new ObservableCollection<EmployeeObject>(employeeRecordsForClocking);
             }
 
             EmployeesNotClocked = new ObservableCollection<EmployeeObject>((from t2 in employees where EmployeesClocked.All(t1 => t2.ObjectId != t1.ObjectId) select t2).Where(em => em.ActiveEmployee));

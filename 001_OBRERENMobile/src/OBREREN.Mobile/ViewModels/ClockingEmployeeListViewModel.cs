@@ -69,9 +69,7 @@ namespace OBREREN.Mobile.ViewModels
 
         async void DisplayEmployeeInformation(EmployeeObject selected)
         {
-            var temp = selected;
-
-            await Navigation.PushAsync(new EmployeeClockingHistoryPage(temp, "Clocking History"));
+            await Navigation.PushAsync(new EmployeeClockingHistoryPage(selected, "Clocking History"));
             SelectedEmployee = null;
         }
     }

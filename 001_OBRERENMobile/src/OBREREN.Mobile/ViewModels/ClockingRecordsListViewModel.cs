@@ -75,9 +75,9 @@ namespace OBREREN.Mobile.ViewModels
 
         async void DisplayEmployeeInformation(ClockingRecordsObject selected)
         {
-            var temp = selected.Employee;
+            var employee = selected.Employee;
 
-            await Navigation.PushAsync(new EmployeeClockingHistoryPage(temp, "Clocking History"));
+            await Navigation.PushAsync(new EmployeeClockingHistoryPage(employee, "Clocking History"));
             SelectedClocking = null;
         }
 	}

@@ -439,12 +439,12 @@ namespace OBREREN.Mobile.ViewModels
                 UserDialogs.Instance.ShowLoading("Loading records...");
 
                 AttendanceRecords.Clear();
-                var temp = await _attendanceDataService.GetAllRecordsForAttendanceDashboard(AttendanceQuery);
-                AttendanceRecords = new ObservableCollection<AttendanceRecordObject>(temp);
+                var attendanceRecords = await _attendanceDataService.GetAllRecordsForAttendanceDashboard(AttendanceQuery);
+                AttendanceRecords = new ObservableCollection<AttendanceRecordObject>(attendanceRecords);
 
                 EmployeeRecords.Clear();
-                var temp2 = await _employeeDataService.GetAllRecordsForAttendanceDashboard(AttendanceQuery);
-                EmployeeRecords = new ObservableCollection<EmployeeObject>(temp2);
+                var employees = await _employeeDataService.GetAllRecordsForAttendanceDashboard(AttendanceQuery);
+                EmployeeRecords = new ObservableCollection<EmployeeObject>(employees);
 
                 DoAttendanceCalculations();
 
@@ -609,19 +609,17 @@ namespace OBREREN.Mobile.ViewModels
             OtherLeaveCount = OtherLeaveRecords.Count;
 
             //Chart Data
-            DataGroupForChart group1 = new DataGroupForChart("CLOCKING", ClockingCount);
-            DataGroupForChart group2 = new DataGroupForChart("ABSENT", AbsentCount);
-            DataGroupForChart group3 = new DataGroupForChart("MANUAL", ManualCaptureCount);
-            DataGroupForChart group4 = new DataGroupForChart("SICK", SickCount);
-            DataGroupForChart group5 = new DataGroupForChart("LEAVE", OtherLeaveCount);
-            DataGroupForChart group6 = new DataGroupForChart("CLOCKING NOT REQUIRED", ClockingNotRequiredCount);
+            DataGroupForChart clockingGroup = new DataGroupForChart("CLOCKING", ClockingCount);
+            DataGroupForChart absentGroup = new DataGroupForChart("ABSENT", AbsentCount);
+            DataGroupForChart manualGroup = new DataGroupForChart("MANUAL", ManualCaptureCount);
+            DataGroupForChart sickGroup = new DataGroupForChart("SICK", SickCount);
+            DataGroupForChart leaveGroup = new DataGroupForChart("LEAVE", OtherLeaveCount);
+            DataGroupForChart clockingNotRequiredGroup = new DataGroupForChart("CLOCKING NOT REQUIRED", ClockingNotRequiredCount);
 
-            var groupsForChart = new ObservableCollection<DataGroupForChart>()
+            AttendanceGroupsForChart = new ObservableCollection<DataGroupForChart>()
             {
-                group1, group2, group3, group4, group5, group6
+                clockingGroup, absentGroup, manualGroup, sickGroup, leaveGroup, clockingNotRequiredGroup
             };
-
-            AttendanceGroupsForChart = groupsForChart;
         }
 
         #endregion

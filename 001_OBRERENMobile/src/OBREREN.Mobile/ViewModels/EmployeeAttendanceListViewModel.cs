@@ -118,8 +118,6 @@ namespace OBREREN.Mobile.ViewModels
 
         private async void DisplayEmployeeInformation(AttendanceRecordObject selected)
         {
-            var emp = selected.Employee;
-
             var clockingHistory = selected.ClockingRecordsCollection;
 
             await Navigation.PushAsync(new ClockingRecordsListPage(clockingHistory,"Clocking Records"));

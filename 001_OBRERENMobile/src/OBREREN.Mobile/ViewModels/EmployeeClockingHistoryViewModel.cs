@@ -66,13 +66,13 @@ namespace OBREREN.Mobile.ViewModels
                 UserDialogs.Instance.ShowLoading("Loading records...");
                 ClockingHistory.Clear();
 
-                var quiry = new ViewQuerySelectionObject()
+                var query = new ViewQuerySelectionObject()
                 {
                     FilterDays = 7,
                     FilterEmployeeId = Employee.ObjectId
                 };
 
-                var list = await _clockingData.GetAllRecords(quiry, false);
+                var list = await _clockingData.GetAllRecords(query, false);
 
                 if (list != null)
                 {

@@ -399,8 +399,8 @@ namespace OBREREN.Mobile.ViewModels
 
                 AttendanceRecords.Clear();
 
-                var sqlResults = await _attendanceDataService.GetAllRecords(AttendanceQuery).ConfigureAwait(true);
-                AttendanceRecords = new ObservableCollection<EmployeeMonthlyAttendanceObject>(sqlResults.OrderBy(a => a.EmployeeNumberWithFullName));
+                var records = await _attendanceDataService.GetAllRecords(AttendanceQuery).ConfigureAwait(true);
+                AttendanceRecords = new ObservableCollection<EmployeeMonthlyAttendanceObject>(records.OrderBy(a => a.EmployeeNumberWithFullName));
 
                 var phResults = new List<PublicHolidayObject>(await holidaysDataService.GetAllPublicHolidays(AttendanceQuery).ConfigureAwait(true));
                 phResults = new List<PublicHolidayObject>(phResults.OrderBy(i => i.HolidayDate));
@@ -482,12 +482,12 @@ namespace OBREREN.Mobile.ViewModels
 
                     if (businessUnits.Count > 1)
                     {
-                        var buDropdownBuild = businessUnits[0].BUName ?? "";
+                        var buText = businessUnits[0].BUName ?? "";
                         for (var index = 1; index < businessUnits.Count; index++)
                         {
-                            buDropdownBuild = $"{buDropdownBuild}, {businessUnits[index].BUName}";
+                            buText = $"{buText}, {businessUnits[index].BUName}";
                         }
-                        ViewBusinessUnitsText = buDropdownBuild;
+                        ViewBusinessUnitsText = buText;
                     }
                     else
                     {
@@ -500,12 +500,12 @@ namespace OBREREN.Mobile.ViewModels
                 }
                 else if (UserAccess.Instance.AllowedBusinessUnits.Count > 1)
                 {
-                    var buDropdownBuild = UserAccess.Instance.AllowedBusinessUnits[0].BUName ?? "";
+                    var buText = UserAccess.Instance.AllowedBusinessUnits[0].BUName ?? "";
                     for (var index = 1; index < UserAccess.Instance.AllowedBusinessUnits.Count; index++)
                     {
-                        buDropdownBuild = $"{buDropdownBuild}, {UserAccess.Instance.AllowedBusinessUnits[index].BUName}";
+                        buText = $"{buText}, {UserAccess.Instance.AllowedBusinessUnits[index].BUName}";
                     }
-                    ViewBusinessUnitsText = buDropdownBuild;
+                    ViewBusinessUnitsText = buText;
                 }
                 else
                 {

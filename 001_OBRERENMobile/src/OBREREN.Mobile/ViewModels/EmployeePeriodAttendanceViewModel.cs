@@ -156,14 +156,14 @@ namespace OBREREN.Mobile.ViewModels
             var newStart = new DateTime(startDate.Year, startDate.Month, startDate.Day, 0, 0, 0);
             var newEnd = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59);
 
-            var desController = new ViewQuerySelectionObject()
+            var query = new ViewQuerySelectionObject()
             {
                 FilterEmployee = employee,
                 FilterStartDate = newStart,
                 FilterEndDate = newEnd,
             };
 
-            await Navigation.PushAsync(new EmployeeAttendanceListPage(null, employee.EmployeeNumberWithFullName, true, desController));
+            await Navigation.PushAsync(new EmployeeAttendanceListPage(null, employee.EmployeeNumberWithFullName, true, query));
             SelectedAttendance = null;
         }
 

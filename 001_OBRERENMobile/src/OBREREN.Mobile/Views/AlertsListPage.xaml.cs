@@ -47,14 +47,14 @@ namespace OBREREN.Mobile.Views
 
             try
             {
-                var records = obj as TicketObject;
+                var record = obj as TicketObject;
               
-                if (records != null)
+                if (record != null)
                 {
-                    if (records.EmployeeNumberWithFullName.ToLower().Contains(searchBar.Text.ToLower()) ||
-                        records.TicketNumber.ToString().Contains(searchBar.Text.ToLower()) ||
-                         records.TicketStatus.ToLower().Contains(searchBar.Text.ToLower()) ||
-                        records.BusinessUnitName.ToLower().Contains(searchBar.Text.ToLower())                                               
+                    if (record.EmployeeNumberWithFullName.ToLower().Contains(searchBar.Text.ToLower()) ||
+                        record.TicketNumber.ToString().Contains(searchBar.Text.ToLower()) ||
+                         record.TicketStatus.ToLower().Contains(searchBar.Text.ToLower()) ||
+                        record.BusinessUnitName.ToLower().Contains(searchBar.Text.ToLower())                                               
                         )
                         return true;
                 }

@@ -127,8 +127,8 @@ namespace OBREREN.Mobile.ViewModels.JobCards
                     UserDialogs.Instance.ShowLoading("Loading filter selections...");
                     if (UserAccess.Instance.IsSpecialUser)
                     {
-                        var companyItems = await _businessDataService.GetAllBusinessUnits(new ViewQuerySelectionObject());
-                        BusinessUnitsList = new ObservableCollection<BusinessUnitObject>(companyItems);
+                        var businessUnits = await _businessDataService.GetAllBusinessUnits(new ViewQuerySelectionObject());
+                        BusinessUnitsList = new ObservableCollection<BusinessUnitObject>(businessUnits);
                     }
                     else
                     {
@@ -175,12 +175,12 @@ namespace OBREREN.Mobile.ViewModels.JobCards
         {
             if ((UseAllBusinessUnits || SelectedBusinessUnits.Count > 0) && SelectedDate != DateTime.MinValue)
             {
-                var selectedCompanies = UseAllBusinessUnits ? BusinessUnitsList : new ObservableCollection<BusinessUnitObject>(SelectedBusinessUnits.Cast<BusinessUnitObject>().ToList());
+                var selectedBusinessUnits = UseAllBusinessUnits ? BusinessUnitsList : new ObservableCollection<BusinessUnitObject>(SelectedBusinessUnits.Cast<BusinessUnitObject>().ToList());
                 var startDate = new DateTime(SelectedDate.Year, SelectedDate.Month, SelectedDate.Day, 0, 0, 0);
                 var endDate = new DateTime(SelectedDate.Year, SelectedDate.Month, SelectedDate.Day, 23, 59, 59);
 
-                var vm = new ViewQuerySelectionObject { FilterByBusinessUnits = selectedCompanies, FilterStartDate = startDate, FilterEndDate = endDate };
-                await Navigation.PushAsync(new EmployeeActivitiesListPage(vm));
+                var query = new ViewQuerySelectionObject { FilterByBusinessUnits = selectedBusinessUnits, FilterStartDate = startDate, FilterEndDate = endDate };
+                await Navigation.PushAsync(new EmployeeActivitiesListPage(query));
             }
             else
             {

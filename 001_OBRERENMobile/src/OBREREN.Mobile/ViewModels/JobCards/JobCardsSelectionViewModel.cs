@@ -199,10 +199,10 @@ namespace OBREREN.Mobile.ViewModels.JobCards
             //Set intial dates
             var LastMonth = DateTime.Today.AddDays(-30);
             var LastMonthFirstDate = new DateTime(LastMonth.Year, LastMonth.Month, 1);
-            var oneMonthfromLastMonthFirstDate = LastMonthFirstDate.AddMonths(4);
+            var fourMonthsFromLastMonthFirstDate = LastMonthFirstDate.AddMonths(4);
 
             StartDate = LastMonthFirstDate;
-            EndDate = oneMonthfromLastMonthFirstDate;
+            EndDate = fourMonthsFromLastMonthFirstDate;
 
             UseAllBusinessUnits = true;
             BusinessUnitsList = new ObservableCollection<BusinessUnitObject>();
