@@ -19,8 +19,8 @@ namespace OBREREN.Mobile.Droid
             base.OnElementPropertyChanged(sender, e);
             Xamarin.Forms.Color borderColor = Xamarin.Forms.Color.LightGray;
             SearchView search = this.Control;
-            int ids = search.Context.Resources.GetIdentifier("android:id/search_plate", null, null);
-            var search_plate = search.FindViewById(ids);
+            int searchPlateId = search.Context.Resources.GetIdentifier("android:id/search_plate", null, null);
+            var search_plate = search.FindViewById(searchPlateId);
             search_plate.SetBackgroundColor(global::Android.Graphics.Color.Transparent);
         }
         /// <summary>Calls the constructor with your context</summary>
