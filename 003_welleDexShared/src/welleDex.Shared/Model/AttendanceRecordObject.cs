@@ -236,11 +236,11 @@ namespace welleDex.Shared.Model
             {
                 if (AttendanceType != "LEAVE" && WorkSchedule != null)
                 {
-                    float f1 = WorkSchedule.NormalHours * 60 * 60;
-                    double d = SecondsWorked / f1;
-                    if (double.IsInfinity(d) || double.IsNaN(d))
-                        d = 0;
-                    return d;
+                    float secondsForNormalHours = WorkSchedule.NormalHours * 60 * 60;
+                    double manDays = SecondsWorked / secondsForNormalHours;
+                    if (double.IsInfinity(manDays) || double.IsNaN(manDays))
+                        manDays = 0;
+                    return manDays;
                 }
                 return 0;
             }
@@ -818,7 +818,7 @@ namespace welleDex.Shared.Model
             List<ClockingRecordsObject> records = ClockingRecords == null ? new List<ClockingRecordsObject>() : ClockingRecords.Where(c => (c.ScannedDateTime) >= startTime && (c.ScannedDateTime) <= endTime && (c.ScannedMode == "CLOCK-ON" || c.ScannedMode == "CLOCK-OFF")).OrderBy(c => c.ScannedDateTime).ToList();
 
             DateTime last = DateTime.MinValue;
-            bool flag1 = false;
+            bool clockedOn = false;
 
             if (records.Count == 0 && addStart && addEnd)
                 trackSeconds += endTime.Subtract(startTime).TotalSeconds;
@@ -842,10 +842,10 @@ namespace welleDex.Shared.Model
                 //Handle the in between
                 if (records.Count > 0)
                 {
-                    var startRecord = records[records.Count - 1];
-                    if (startRecord.ScannedMode == "CLOCK-ON")
+                    var endRecord = records[records.Count - 1];
+                    if (endRecord.ScannedMode == "CLOCK-ON")
                     {
-                        var after = endTime.Subtract(startRecord.ScannedDateTime ?? DateTime.MinValue).TotalSeconds;
+                        var after = endTime.Subtract(endRecord.ScannedDateTime ?? DateTime.MinValue).TotalSeconds;
                         trackSeconds += after;
                     }
                 }
@@ -858,18 +858,18 @@ namespace welleDex.Shared.Model
                     if (record.ScannedDateTime.GetValueOrDefault() != DateTime.MinValue)
                     {
                         last = record.ScannedDateTime ?? DateTime.MinValue;
-                        flag1 = true;
+                        clockedOn = true;
                     }
                 }
 
                 if (record.ScannedMode == "CLOCK-OFF")
                 {
-                    if (flag1)
+                    if (clockedOn)
                     {
                         var secounds = (record.ScannedDateTime ?? DateTime.MinValue).Subtract(last);
                         trackSeconds += secounds.TotalSeconds;
                         last = DateTime.MinValue;
-                        flag1 = false;
+                        clockedOn = false;
                     }
                 }
             }

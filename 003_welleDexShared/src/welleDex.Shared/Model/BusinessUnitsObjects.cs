@@ -164,20 +164,18 @@ namespace welleDex.Shared.Model
             {
                 double estimatedPayAmount = 0;
 
-                string measurementType = RatesCodeMeasurement;
-
-                switch (measurementType)
+                switch (RatesCodeMeasurement)
                 {
                     case "HOUR":
                         if (TotalHours > 0 && RatesCode != null && RatesCode.RateAmount > 0)
                         {
-                            estimatedPayAmount = (double)TotalHours * (double)RatesCode.RateAmount;
+                            estimatedPayAmount = TotalHours * (double)RatesCode.RateAmount;
                         }
                         break;
                     case "DAY":
                         if (DaysWorked > 0 && RatesCode != null && RatesCode.RateAmount > 0)
                         {
-                            estimatedPayAmount = (double)DaysWorked * (double)RatesCode.RateAmount;
+                            estimatedPayAmount = DaysWorked * (double)RatesCode.RateAmount;
                         }
                         break;
                     default:
@@ -198,7 +196,7 @@ namespace welleDex.Shared.Model
                 double averageClockingCount = 0;
                 if (this.DaysWorked > 0 && this.ClockingCount > 0)
                 {
-                    averageClockingCount = (double) this.ClockingCount / (double) this.DaysWorked;
+                    averageClockingCount = (double) this.ClockingCount / this.DaysWorked;
                 }
 
                 return averageClockingCount;

@@ -104,9 +104,7 @@ namespace welleDex.Shared.Model
                     }
                     else
                     {
-                        var h = record.HoursWorked;
-
-                        return string.Format("{0:N3}", h);
+                        return string.Format("{0:N3}", record.HoursWorked);
                     }
                 }
                 else

@@ -122,14 +122,14 @@ namespace welleDex.Shared.Model
             {
                 if (StartDate.HasValue && EndDate.HasValue)
                 {
-                    var startDayOfWeek = StartDate.Value;
-                    var endDayOfWeek = EndDate.Value;
-                    var startDate = startDayOfWeek.Date;
-                    var endDate = endDayOfWeek.Date;
+                    var start = StartDate.Value;
+                    var end = EndDate.Value;
+                    var startDate = start.Date;
+                    var endDate = end.Date;
                     var diff = endDate - startDate;
                     int daysBetween = diff.Days + 1;
 
-                    int weeks = (int)daysBetween / 7;
+                    int weeks = daysBetween / 7;
 
                     // if there are remaining days then 
                     if (daysBetween > (weeks * 7))
@@ -161,7 +161,7 @@ namespace welleDex.Shared.Model
 
                     daysBetween = daysBetween - (weeks + weeks);
 
-                    return (int)daysBetween;
+                    return daysBetween;
                 }
                 else
                     return 0;

@@ -304,9 +304,9 @@ namespace welleDex.Shared.Model
             {
                 if (EmployeeActivitiesRecords?.Count > 0)
                 {
-                    var tm = EmployeeActivitiesRecords.OrderBy(x => x.StartDateTime).ToList();
-                    var first = tm.First();
-                    var last = tm.Last().StartDateTime;
+                    var orderedActivities = EmployeeActivitiesRecords.OrderBy(x => x.StartDateTime).ToList();
+                    var first = orderedActivities.First();
+                    var last = orderedActivities.Last().StartDateTime;
                     return (int)Math.Ceiling((last.Date.AddDays(1) - first.StartDateTime.Date).TotalDays);
                 }
                 else { return 0; }
@@ -388,7 +388,7 @@ namespace welleDex.Shared.Model
                         var actQty = group.Sum(a => a.ActualQty);
                         var dysQty = group.Sum(a => a.DaysCount);
                         var actMd = group.Sum(m => m.ActualMandays);
-                        var expMr = group.Sum(m => m.ExpectedMandays);
+                        var expMd = group.Sum(m => m.ExpectedMandays);
                         var current = _activityStatusCollection.FirstOrDefault(c => c.Activity.ObjectId == empAct.ObjectId);
                         if (current != null)
                         {
@@ -397,7 +397,7 @@ namespace welleDex.Shared.Model
                             current.DaysCount = dysQty;
                             // Sometimes Planned sheet gets deleted, so handle it.
                             if (current.ExpectedQty <= 0) { current.ExpectedQty = expQty; }
-                            if (current.ExpectedMandays <= 0) { current.ExpectedMandays = expMr; }
+                            if (current.ExpectedMandays <= 0) { current.ExpectedMandays = expMd; }
                             // Progress will change, so just calc each time
                             var prog = (current.ActualQty / current.ExpectedQty) * 100;
                             current.Progress = (int)Math.Ceiling(prog);
@@ -410,7 +410,7 @@ namespace welleDex.Shared.Model
                                 MeasurementDescription = empAct.MeasurementDescription,
                                 ExpectedQty = expQty,
                                 ActualQty = actQty,
-                                ExpectedMandays = expMr,
+                                ExpectedMandays = expMd,
                                 ActualMandays = actMd,
                                 DaysCount = dysQty,
                                 EmployeeCount = group.DistinctBy(e => e.Employee.ObjectId).Count()
@@ -528,11 +528,11 @@ namespace welleDex.Shared.Model
                                 if (act.UseQtyManday) {
                                     // Get actual qty per day eg. 100m / 6 = 16.6m
                                     // Then Actual qty/16.66 = 30 / 16.6 = 1.8
-                                    expectedMandays = (double)((double)1 / (double)qtyActThisDay);
+                                    expectedMandays = ((double)1 / (double)qtyActThisDay);
                                     actualMandays = (double)actualQty / (double)expectedQty;
                                 } else {
-                                    expectedMandays = (double)((double)1 / (double)qtyActThisDay);
-                                    actualMandays = (double)((double)1 / (double)qtyActThisDay);
+                                    expectedMandays = ((double)1 / (double)qtyActThisDay);
+                                    actualMandays = ((double)1 / (double)qtyActThisDay);
                                 }
 
                                 // Add/Update to main Collection

@@ -6,7 +6,7 @@ using welleDex.Shared.Model;
 
 namespace welleDex.Shared.Model
 {
-    [ParseClassName(("ServerJobsScheduled"))]
+    [ParseClassName("ServerJobsScheduled")]
     public class ServerJobObject : ParseObject
     {
         [ParseFieldName("JobToExecute")]

@@ -4,7 +4,7 @@ using welleDex.Shared.Model;
 
 namespace welleDex.Shared.Model
 {
-    [ParseClassName(("ServerJobsProcessing"))]
+    [ParseClassName("ServerJobsProcessing")]
     public class ServerJobProcessingObject : ParseObject
     {
         [ParseFieldName("JobIdExecuting")]

@@ -9,7 +9,7 @@ using welleDex.Shared.Crypto;
 
 namespace welleDex.Shared.Model
 {
-    [ParseClassName(("StudentsBiometrics"))]
+    [ParseClassName("StudentsBiometrics")]
     public class StudentBiometricObject : ParseObject
     {
         private string cKey {

@@ -6,11 +6,10 @@ using Parse;
 using System.Linq;
 using welleDex.Shared.Model;
 using System.Timers;
-using welleDex.Shared.Model;
 
 namespace welleDex.Shared.Model
 {
-    [ParseClassName(("StudentsClockingRecords"))]
+    [ParseClassName("StudentsClockingRecords")]
     public class StudentClockingObject : ParseObject
     {
 

@@ -141,8 +141,7 @@ namespace welleDex.Shared.Model
 
                     string key = CryptLib.getHashSha256(cKey, 32); //32 bytes = 256 bit
 
-                    var decryptedstring = _crypt.decrypt(StudentField1, key, StudentIv);
-                    return decryptedstring;
+                    return _crypt.decrypt(StudentField1, key, StudentIv);
                 }
 
                 return "";

@@ -46,8 +46,8 @@ namespace welleDex.Shared.Model
             set => SetProperty(value, "XmlData");
         }
 
-        public DateTime? CreatedDateTime => CreatedAt != null ? (DateTime?) CreatedAt?.ToLocalTime() : null;
+        public DateTime? CreatedDateTime => CreatedAt != null ? CreatedAt?.ToLocalTime() : null;
 
-        public DateTime? UpdatedDateTime => UpdatedAt != null ? (DateTime?) UpdatedAt?.ToLocalTime() : null;
+        public DateTime? UpdatedDateTime => UpdatedAt != null ? UpdatedAt?.ToLocalTime() : null;
     }
 }

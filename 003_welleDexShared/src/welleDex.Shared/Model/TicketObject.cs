@@ -170,7 +170,7 @@ namespace welleDex.Shared.Model
 
         //Custom Display Field (not actual Parse Server field fetch from class member)
         public List<string> GroupsList => GroupsCollection != null && GroupsCollection.Count > 0
-            ? (from @group in GroupsCollection select @group.Name).ToList()
+            ? (from g in GroupsCollection select g.Name).ToList()
             : new List<string>();
 
         //Custom Display Field (not actual Parse Server field fetch from class member)

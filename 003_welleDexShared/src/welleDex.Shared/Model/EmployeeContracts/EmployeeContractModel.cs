@@ -39,8 +39,7 @@ namespace welleDex.Shared.Model
                 {
                     return "";
                 }
-                var sd = StartDate.ToLocalTime();
-                return sd.ToShortDateString();
+                return StartDate.ToLocalTime().ToShortDateString();
             }
         }
 
@@ -55,12 +54,11 @@ namespace welleDex.Shared.Model
         {
             get
             {
-                if (EndDate == null || ((DateTime)EndDate) == DateTime.MinValue)
+                if (EndDate == null || EndDate == DateTime.MinValue)
                 {
                     return "";
                 }
-                var sd = ((DateTime)EndDate).ToLocalTime();
-                return sd.ToShortDateString();
+                return ((DateTime)EndDate).ToLocalTime().ToShortDateString();
             }
         }
 
@@ -68,7 +66,7 @@ namespace welleDex.Shared.Model
         {
             get
             {
-                return EndDate == null || ((DateTime)EndDate) == DateTime.MinValue;
+                return EndDate == null || EndDate == DateTime.MinValue;
             }
         }
 
@@ -113,9 +111,7 @@ namespace welleDex.Shared.Model
                         double months = age.Months;
                         months = months / 12;
 
-                        double total = age.Years + months;
-
-                        return total;
+                        return age.Years + months;
                     }
                     else
                     {
@@ -130,9 +126,7 @@ namespace welleDex.Shared.Model
                     double months = age.Months;
                     months = months / 12;
 
-                    double total = age.Years + months;
-
-                    return total;
+                    return age.Years + months;
                 }
                 return 0;
             }
