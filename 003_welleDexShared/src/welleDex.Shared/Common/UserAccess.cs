@@ -11,7 +11,7 @@ namespace welleDex.Shared.Common
 {
   public sealed class UserAccess : INotifyPropertyChanged
   {
-    private static readonly Lazy<UserAccess> lazy = new Lazy<UserAccess>((Func<UserAccess>) (() => new UserAccess()));
+    private static readonly Lazy<UserAccess> lazy = new Lazy<UserAccess>(() => new UserAccess());
     private static Interfaces.IUserDetailsDataService dataService;
 
     public static UserAccess Instance => UserAccess.lazy.Value;
@@ -142,24 +142,24 @@ namespace welleDex.Shared.Common
 
     public void PushAddClientDevice(string pushProvider, string deviceIdentifier, string pushToken)
     {
-      System.Collections.Generic.List<Model.PushClientObject> list = this.UserDetails.PushClients != null ? this.UserDetails.PushClients.ToList<Model.PushClientObject>() : new System.Collections.Generic.List<Model.PushClientObject>();
-      if (list.Count > 0)
+      System.Collections.Generic.List<Model.PushClientObject> pushClients = this.UserDetails.PushClients != null ? this.UserDetails.PushClients.ToList<Model.PushClientObject>() : new System.Collections.Generic.List<Model.PushClientObject>();
+      if (pushClients.Count > 0)
       {
-        bool flag = false;
-        for (int index = 0; !flag && index < list.Count; ++index)
+        bool deviceFound = false;
+        for (int index = 0; !deviceFound && index < pushClients.Count; ++index)
         {
-          Model.PushClientObject pushClientObject = list[index];
-          flag = pushClientObject.DeviceId == deviceIdentifier && pushClientObject.Provider == pushProvider;
-          if (flag)
+          Model.PushClientObject pushClientObject = pushClients[index];
+          deviceFound = pushClientObject.DeviceId == deviceIdentifier && pushClientObject.Provider == pushProvider;
+          if (deviceFound)
           {
             pushClientObject.LastSeenDate = new DateTime?(DateTime.Now.ToUniversalTime());
             pushClientObject.PushToken = pushToken;
             pushClientObject.SaveAsync();
           }
         }
-        if (flag)
+        if (deviceFound)
           return;
-        Model.PushClientObject pushClientObject1 = new Model.PushClientObject()
+        Model.PushClientObject newPushClient = new Model.PushClientObject()
         {
           Provider = pushProvider,
           DeviceId = deviceIdentifier,
@@ -169,7 +169,7 @@ namespace welleDex.Shared.Common
           PushToken = pushToken,
           LastSeenDate = new DateTime?(DateTime.Now.ToUniversalTime())
         };
-        this.UserDetails.AddToList("PushClients", (object) pushClientObject1);
+        this.UserDetails.AddToList("PushClients", newPushClient);
         this.UserDetails.SaveAsync();
       }
       else
@@ -184,7 +184,7 @@ namespace welleDex.Shared.Common
           PushToken = pushToken,
           LastSeenDate = new DateTime?(DateTime.Now.ToUniversalTime())
         };
-        this.UserDetails.AddToList("PushClients", (object) pushClientObject);
+        this.UserDetails.AddToList("PushClients", pushClientObject);
         this.UserDetails.SaveAsync();
       }
     }
@@ -205,21 +205,21 @@ namespace welleDex.Shared.Common
           return allowedBuList[0].BUName;
         if (allowedBuList.Count > 1)
         {
-          System.Collections.Generic.List<Model.BusinessUnitObject> list = allowedBuList.OrderBy<Model.BusinessUnitObject, string>((Func<Model.BusinessUnitObject, string>) (x => x.BUName)).ToList<Model.BusinessUnitObject>();
-          string str = "";
-          for (int index = 0; index < list.Count; ++index)
+          System.Collections.Generic.List<Model.BusinessUnitObject> sortedBusinessUnits = allowedBuList.OrderBy<Model.BusinessUnitObject, string>(x => x.BUName).ToList<Model.BusinessUnitObject>();
+          string names = "";
+          for (int index = 0; index < sortedBusinessUnits.Count; ++index)
           {
             if (index == 0)
             {
-              str = list[index].BUName;
+              names = sortedBusinessUnits[index].BUName;
             }
             else
             {
-              Model.BusinessUnitObject businessUnitObject = list[index];
-              str = str + ", " + businessUnitObject.BUName;
+              Model.BusinessUnitObject businessUnitObject = sortedBusinessUnits[index];
+              names = names + ", " + businessUnitObject.BUName;
             }
           }
-          return str;
+          return names;
         }
         return "";
       }
@@ -243,27 +243,27 @@ namespace welleDex.Shared.Common
         case PermissionsModule.DeviceManagement:
           return 0;
         case PermissionsModule.Alerts:
-          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.AlertsAccess)));
+          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.AlertsAccess));
         case PermissionsModule.DashboardAttendance:
-          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.TimeSheetsAccess)));
+          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.TimeSheetsAccess));
         case PermissionsModule.DashboardClocking:
-          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.ClockingAccess)));
+          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.ClockingAccess));
         case PermissionsModule.DashboardDevices:
-          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.TimeSheetsAccess)));
+          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.TimeSheetsAccess));
         case PermissionsModule.EmployeeManagement:
-          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.EmployeesAccess)));
+          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.EmployeesAccess));
         case PermissionsModule.EmployeeBiometrics:
-          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.BiometricsAccess)));
+          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.BiometricsAccess));
         case PermissionsModule.EmployeeLeave:
-          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.LeaveAccess)));
+          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.LeaveAccess));
         case PermissionsModule.TimeSheets:
-          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.TimeSheetsAccess)));
+          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.TimeSheetsAccess));
         case PermissionsModule.Clocking:
-          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.ClockingAccess)));
+          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.ClockingAccess));
         case PermissionsModule.JobCards:
-          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.JobCardsAccess)));
+          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.JobCardsAccess));
         case PermissionsModule.EmployeeActivities:
-          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.EmployeeActivitiesAccess)));
+          return this.AllowedBusinessUnitsPermissionsForCurrentCompany.Count<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.EmployeeActivitiesAccess));
         default:
           return 0;
       }
@@ -286,38 +286,27 @@ namespace welleDex.Shared.Common
         case PermissionsModule.DeviceManagement:
           return "";
         case PermissionsModule.Alerts:
-          System.Collections.Generic.List<Model.BusinessUnitObject> list1 = this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.AlertsAccess))).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>((Func<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>) (b => b.BusinessUnit)).ToList<Model.BusinessUnitObject>();
-          return this.BuListToNames(list1);
+          return this.BuListToNames(this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.AlertsAccess)).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>(b => b.BusinessUnit).ToList<Model.BusinessUnitObject>());
         case PermissionsModule.DashboardAttendance:
-          System.Collections.Generic.List<Model.BusinessUnitObject> list2 = this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.TimeSheetsAccess))).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>((Func<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>) (b => b.BusinessUnit)).ToList<Model.BusinessUnitObject>();
-          return this.BuListToNames(list2);
+          return this.BuListToNames(this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.TimeSheetsAccess)).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>(b => b.BusinessUnit).ToList<Model.BusinessUnitObject>());
         case PermissionsModule.DashboardClocking:
-          System.Collections.Generic.List<Model.BusinessUnitObject> list3 = this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.ClockingAccess))).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>((Func<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>) (b => b.BusinessUnit)).ToList<Model.BusinessUnitObject>();
-          return this.BuListToNames(list3);
+          return this.BuListToNames(this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.ClockingAccess)).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>(b => b.BusinessUnit).ToList<Model.BusinessUnitObject>());
         case PermissionsModule.DashboardDevices:
-          System.Collections.Generic.List<Model.BusinessUnitObject> list4 = this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.TimeSheetsAccess))).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>((Func<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>) (b => b.BusinessUnit)).ToList<Model.BusinessUnitObject>();
-          return this.BuListToNames(list4);
+          return this.BuListToNames(this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.TimeSheetsAccess)).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>(b => b.BusinessUnit).ToList<Model.BusinessUnitObject>());
         case PermissionsModule.EmployeeManagement:
-          System.Collections.Generic.List<Model.BusinessUnitObject> list5 = this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.EmployeesAccess))).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>((Func<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>) (b => b.BusinessUnit)).ToList<Model.BusinessUnitObject>();
-          return this.BuListToNames(list5);
+          return this.BuListToNames(this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.EmployeesAccess)).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>(b => b.BusinessUnit).ToList<Model.BusinessUnitObject>());
         case PermissionsModule.EmployeeBiometrics:
-          System.Collections.Generic.List<Model.BusinessUnitObject> list6 = this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.BiometricsAccess))).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>((Func<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>) (b => b.BusinessUnit)).ToList<Model.BusinessUnitObject>();
-          return this.BuListToNames(list6);
+          return this.BuListToNames(this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.BiometricsAccess)).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>(b => b.BusinessUnit).ToList<Model.BusinessUnitObject>());
         case PermissionsModule.EmployeeLeave:
-          System.Collections.Generic.List<Model.BusinessUnitObject> list7 = this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.LeaveAccess))).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>((Func<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>) (b => b.BusinessUnit)).ToList<Model.BusinessUnitObject>();
-          return this.BuListToNames(list7);
+          return this.BuListToNames(this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.LeaveAccess)).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>(b => b.BusinessUnit).ToList<Model.BusinessUnitObject>());
         case PermissionsModule.TimeSheets:
-          System.Collections.Generic.List<Model.BusinessUnitObject> list8 = this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.TimeSheetsAccess))).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>((Func<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>) (b => b.BusinessUnit)).ToList<Model.BusinessUnitObject>();
-          return this.BuListToNames(list8);
+          return this.BuListToNames(this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.TimeSheetsAccess)).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>(b => b.BusinessUnit).ToList<Model.BusinessUnitObject>());
         case PermissionsModule.Clocking:
-          System.Collections.Generic.List<Model.BusinessUnitObject> list9 = this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.ClockingAccess))).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>((Func<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>) (b => b.BusinessUnit)).ToList<Model.BusinessUnitObject>();
-          return this.BuListToNames(list9);
+          return this.BuListToNames(this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.ClockingAccess)).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>(b => b.BusinessUnit).ToList<Model.BusinessUnitObject>());
         case PermissionsModule.JobCards:
-          System.Collections.Generic.List<Model.BusinessUnitObject> list10 = this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.JobCardsAccess))).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>((Func<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>) (b => b.BusinessUnit)).ToList<Model.BusinessUnitObject>();
-          return this.BuListToNames(list10);
+          return this.BuListToNames(this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.JobCardsAccess)).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>(b => b.BusinessUnit).ToList<Model.BusinessUnitObject>());
         case PermissionsModule.EmployeeActivities:
-          System.Collections.Generic.List<Model.BusinessUnitObject> list11 = this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => ((IEnumerable<string>) neededAccess).Contains<string>(x.EmployeeActivitiesAccess))).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>((Func<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>) (b => b.BusinessUnit)).ToList<Model.BusinessUnitObject>();
-          return this.BuListToNames(list11);
+          return this.BuListToNames(this.AllowedBusinessUnitsPermissionsForCurrentCompany.Where<Model.UserBusinessUnitPermissionsObject>(x => neededAccess.Contains<string>(x.EmployeeActivitiesAccess)).Select<Model.UserBusinessUnitPermissionsObject, Model.BusinessUnitObject>(b => b.BusinessUnit).ToList<Model.BusinessUnitObject>());
         default:
           return "";
       }
@@ -415,7 +404,7 @@ namespace welleDex.Shared.Common
           if (company == null)
             return false;
 
-          Model.UserCompanyPermissionsObject companyPermissionsObject = this.UserDetails.CompanyPermissionsList.FirstOrDefault<Model.UserCompanyPermissionsObject>((Func<Model.UserCompanyPermissionsObject, bool>) (x => x.Company.ObjectId == company.ObjectId));
+          Model.UserCompanyPermissionsObject companyPermissionsObject = this.UserDetails.CompanyPermissionsList.FirstOrDefault<Model.UserCompanyPermissionsObject>(x => x.Company.ObjectId == company.ObjectId);
           if (companyPermissionsObject != null)
             return companyPermissionsObject.ManageNotificationsAccess;
 
@@ -436,130 +425,130 @@ namespace welleDex.Shared.Common
         return false;
       if (this.IsSpecialUser)
         return true;
-      Model.UserCompanyPermissionsObject companyPermissionsObject = this.UserDetails.CompanyPermissionsList.FirstOrDefault<Model.UserCompanyPermissionsObject>((Func<Model.UserCompanyPermissionsObject, bool>) (x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId));
+      Model.UserCompanyPermissionsObject companyPermissionsObject = this.UserDetails.CompanyPermissionsList.FirstOrDefault<Model.UserCompanyPermissionsObject>(x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId);
       if (companyPermissionsObject == null)
         return false;
-      Model.UserBusinessUnitPermissionsObject businessUnitPermissionsObject = (Model.UserBusinessUnitPermissionsObject) null;
+      Model.UserBusinessUnitPermissionsObject businessUnitPermissionsObject = null;
       if (forBusinessUnit != null)
-        businessUnitPermissionsObject = this.UserDetails.BusinessUnitPermissionsList.FirstOrDefault<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (b => b.BusinessUnit.ObjectId == forBusinessUnit.ObjectId));
+        businessUnitPermissionsObject = this.UserDetails.BusinessUnitPermissionsList.FirstOrDefault<Model.UserBusinessUnitPermissionsObject>(b => b.BusinessUnit.ObjectId == forBusinessUnit.ObjectId);
       if (businessUnitPermissionsObject == null && forBusinessUnit != null)
         return false;
-      bool flag;
+      bool hasAccess;
       switch (module)
       {
         case PermissionsModule.CompanyMasters:
-          flag = ((IEnumerable<string>) neededAccess).Contains<string>(companyPermissionsObject.CompanyMastersAccess);
+          hasAccess = neededAccess.Contains<string>(companyPermissionsObject.CompanyMastersAccess);
           break;
         case PermissionsModule.UserManagement:
-          flag = ((IEnumerable<string>) neededAccess).Contains<string>(companyPermissionsObject.UsersAccess);
+          hasAccess = neededAccess.Contains<string>(companyPermissionsObject.UsersAccess);
           break;
         case PermissionsModule.RatesCodes:
-          flag = ((IEnumerable<string>) neededAccess).Contains<string>(companyPermissionsObject.RateCodesAccess);
+          hasAccess = neededAccess.Contains<string>(companyPermissionsObject.RateCodesAccess);
           break;
         case PermissionsModule.WorkSchedules:
-          flag = ((IEnumerable<string>) neededAccess).Contains<string>(companyPermissionsObject.WorkSchedulesAccess);
+          hasAccess = neededAccess.Contains<string>(companyPermissionsObject.WorkSchedulesAccess);
           break;
         case PermissionsModule.ActivitiesMasters:
-          flag = ((IEnumerable<string>) neededAccess).Contains<string>(companyPermissionsObject.ActivitiesMastersAccess);
+          hasAccess = neededAccess.Contains<string>(companyPermissionsObject.ActivitiesMastersAccess);
           break;
         case PermissionsModule.JobTemplates:
-          flag = ((IEnumerable<string>) neededAccess).Contains<string>(companyPermissionsObject.JobTemplatesAccess);
+          hasAccess = neededAccess.Contains<string>(companyPermissionsObject.JobTemplatesAccess);
           break;
         case PermissionsModule.StudentManagement:
-          flag = ((IEnumerable<string>) neededAccess).Contains<string>(companyPermissionsObject.StudentManagementAccess);
+          hasAccess = neededAccess.Contains<string>(companyPermissionsObject.StudentManagementAccess);
           break;
         case PermissionsModule.StudentBiometrics:
-          flag = ((IEnumerable<string>) neededAccess).Contains<string>(companyPermissionsObject.StudentBiometricsAccess);
+          hasAccess = neededAccess.Contains<string>(companyPermissionsObject.StudentBiometricsAccess);
           break;
         case PermissionsModule.StudentClocking:
-          flag = ((IEnumerable<string>) neededAccess).Contains<string>(companyPermissionsObject.StudentClockingAccess);
+          hasAccess = neededAccess.Contains<string>(companyPermissionsObject.StudentClockingAccess);
           break;
         case PermissionsModule.DeviceManagement:
-          flag = ((IEnumerable<string>) neededAccess).Contains<string>(companyPermissionsObject.DeviceManagementAccess);
+          hasAccess = neededAccess.Contains<string>(companyPermissionsObject.DeviceManagementAccess);
           break;
         case PermissionsModule.Alerts:
-          flag = businessUnitPermissionsObject != null ? ((IEnumerable<string>) neededAccess).Contains<string>(businessUnitPermissionsObject.AlertsAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && ((IEnumerable<string>) neededAccess).Contains<string>(x.AlertsAccess)));
+          hasAccess = businessUnitPermissionsObject != null ? neededAccess.Contains<string>(businessUnitPermissionsObject.AlertsAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>(x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && neededAccess.Contains<string>(x.AlertsAccess));
           break;
         case PermissionsModule.DashboardAttendance:
-          flag = businessUnitPermissionsObject != null ? ((IEnumerable<string>) neededAccess).Contains<string>(businessUnitPermissionsObject.DashboardAttendanceAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && ((IEnumerable<string>) neededAccess).Contains<string>(x.DashboardAttendanceAccess)));
+          hasAccess = businessUnitPermissionsObject != null ? neededAccess.Contains<string>(businessUnitPermissionsObject.DashboardAttendanceAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>(x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && neededAccess.Contains<string>(x.DashboardAttendanceAccess));
           break;
         case PermissionsModule.DashboardClocking:
-          flag = businessUnitPermissionsObject != null ? ((IEnumerable<string>) neededAccess).Contains<string>(businessUnitPermissionsObject.DashboardClockingAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && ((IEnumerable<string>) neededAccess).Contains<string>(x.DashboardClockingAccess)));
+          hasAccess = businessUnitPermissionsObject != null ? neededAccess.Contains<string>(businessUnitPermissionsObject.DashboardClockingAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>(x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && neededAccess.Contains<string>(x.DashboardClockingAccess));
           break;
         case PermissionsModule.DashboardDevices:
-          flag = businessUnitPermissionsObject != null ? ((IEnumerable<string>) neededAccess).Contains<string>(businessUnitPermissionsObject.DashboardDevicesAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && ((IEnumerable<string>) neededAccess).Contains<string>(x.DashboardDevicesAccess)));
+          hasAccess = businessUnitPermissionsObject != null ? neededAccess.Contains<string>(businessUnitPermissionsObject.DashboardDevicesAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>(x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && neededAccess.Contains<string>(x.DashboardDevicesAccess));
           break;
         case PermissionsModule.EmployeeManagement:
-          flag = businessUnitPermissionsObject != null ? ((IEnumerable<string>) neededAccess).Contains<string>(businessUnitPermissionsObject.EmployeesAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && ((IEnumerable<string>) neededAccess).Contains<string>(x.EmployeesAccess)));
+          hasAccess = businessUnitPermissionsObject != null ? neededAccess.Contains<string>(businessUnitPermissionsObject.EmployeesAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>(x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && neededAccess.Contains<string>(x.EmployeesAccess));
           break;
         case PermissionsModule.EmployeeBiometrics:
-          flag = businessUnitPermissionsObject != null ? ((IEnumerable<string>) neededAccess).Contains<string>(businessUnitPermissionsObject.BiometricsAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && ((IEnumerable<string>) neededAccess).Contains<string>(x.BiometricsAccess)));
+          hasAccess = businessUnitPermissionsObject != null ? neededAccess.Contains<string>(businessUnitPermissionsObject.BiometricsAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>(x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && neededAccess.Contains<string>(x.BiometricsAccess));
           break;
         case PermissionsModule.EmployeeLeave:
-          flag = businessUnitPermissionsObject != null ? ((IEnumerable<string>) neededAccess).Contains<string>(businessUnitPermissionsObject.LeaveAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && ((IEnumerable<string>) neededAccess).Contains<string>(x.LeaveAccess)));
+          hasAccess = businessUnitPermissionsObject != null ? neededAccess.Contains<string>(businessUnitPermissionsObject.LeaveAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>(x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && neededAccess.Contains<string>(x.LeaveAccess));
           break;
         case PermissionsModule.TimeSheets:
-          flag = businessUnitPermissionsObject != null ? ((IEnumerable<string>) neededAccess).Contains<string>(businessUnitPermissionsObject.TimeSheetsAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && ((IEnumerable<string>) neededAccess).Contains<string>(x.TimeSheetsAccess)));
+          hasAccess = businessUnitPermissionsObject != null ? neededAccess.Contains<string>(businessUnitPermissionsObject.TimeSheetsAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>(x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && neededAccess.Contains<string>(x.TimeSheetsAccess));
           break;
         case PermissionsModule.Clocking:
-          flag = businessUnitPermissionsObject != null ? ((IEnumerable<string>) neededAccess).Contains<string>(businessUnitPermissionsObject.ClockingAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && ((IEnumerable<string>) neededAccess).Contains<string>(x.ClockingAccess)));
+          hasAccess = businessUnitPermissionsObject != null ? neededAccess.Contains<string>(businessUnitPermissionsObject.ClockingAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>(x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && neededAccess.Contains<string>(x.ClockingAccess));
           break;
         case PermissionsModule.JobCards:
-          flag = businessUnitPermissionsObject != null ? ((IEnumerable<string>) neededAccess).Contains<string>(businessUnitPermissionsObject.JobCardsAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && ((IEnumerable<string>) neededAccess).Contains<string>(x.JobCardsAccess)));
+          hasAccess = businessUnitPermissionsObject != null ? neededAccess.Contains<string>(businessUnitPermissionsObject.JobCardsAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>(x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && neededAccess.Contains<string>(x.JobCardsAccess));
           break;
         case PermissionsModule.EmployeeActivities:
-          flag = businessUnitPermissionsObject != null ? ((IEnumerable<string>) neededAccess).Contains<string>(businessUnitPermissionsObject.EmployeeActivitiesAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>((Func<Model.UserBusinessUnitPermissionsObject, bool>) (x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && ((IEnumerable<string>) neededAccess).Contains<string>(x.EmployeeActivitiesAccess)));
+          hasAccess = businessUnitPermissionsObject != null ? neededAccess.Contains<string>(businessUnitPermissionsObject.EmployeeActivitiesAccess) : this.UserDetails.BusinessUnitPermissions.Any<Model.UserBusinessUnitPermissionsObject>(x => x.Company.ObjectId == this.ImpersonatedCompany.ObjectId && neededAccess.Contains<string>(x.EmployeeActivitiesAccess));
           break;
         default:
-          flag = false;
+          hasAccess = false;
           break;
       }
-      return flag;
+      return hasAccess;
     }
 
     public bool UserTokenPresent => ParseUser.CurrentUser != null;
 
     public async Task<bool> PerformLoginAsync(string username, string password)
     {
-      bool flag;
+      bool success;
       try
       {
-        flag = await UserAccess.dataService.PerformUserLogin(username, password);
+        success = await UserAccess.dataService.PerformUserLogin(username, password);
       }
       catch (Exception)
       {
-        flag = false;
+        success = false;
       }
-      return flag;
+      return success;
     }
 
     public async Task<bool> CheckUserValid(string userId)
     {
-      bool flag;
+      bool isValid;
       try
       {
                 if (await this.FetchPermissions(userId))
                 {
                     this.UserName = this.UserDetails.ProfileLogin;
-                    flag = true;
+                    isValid = true;
 
                     this.LoggedIn = true;
                     if (this.AccountLocked)
                     {
-                        flag = false;
+                        isValid = false;
                         this.LoggedIn = false;
                     }
 
                     if (this.UserDetails.IsSpecialUser || this.UserDetails.CompanyPermissions != null && this.UserDetails.CompanyPermissions.Count >= 1)
                     {
-                        return flag;
+                        return isValid;
                     }
-                    flag = false;
+                    isValid = false;
                     this.LoggedIn = false;
                 }
                 else
                 {
-                    flag = false;
+                    isValid = false;
                     this.AccountLocked = false;
                     this.LoggedIn = false;
                     this.SetDefaultPermissions();
@@ -567,9 +556,9 @@ namespace welleDex.Shared.Common
             }
       catch (Exception)
       {
-        flag = false;
+        isValid = false;
       }
-      return flag;
+      return isValid;
     }
 
     public void UpdateBusinessUnitCounts()
@@ -609,7 +598,7 @@ namespace welleDex.Shared.Common
     private void SetDefaultPermissions()
     {
       this.LoggedIn = false;
-      this.UserDetails = (Model.UserDetailsObject) null;
+      this.UserDetails = null;
     }
 
     public void Logout()
@@ -625,7 +614,7 @@ namespace welleDex.Shared.Common
       PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
       if (propertyChanged == null)
         return;
-      propertyChanged((object) this, new PropertyChangedEventArgs(name));
+      propertyChanged(this, new PropertyChangedEventArgs(name));
     }
   }
 }

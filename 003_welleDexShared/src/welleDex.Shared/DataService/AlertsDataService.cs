@@ -188,9 +188,7 @@ namespace welleDex.Shared.DataService
 				}
 			}
 
-			IEnumerable<TicketObject> results = await query.FindAsync ();
-
-			return results;
+			return await query.FindAsync ();
 		}
 
 		public async Task<IEnumerable<TicketObject>> GetAlertsForSelection(ViewQuerySelectionObject config, List<string> statusList, List<string> issueList)
@@ -252,9 +250,7 @@ namespace welleDex.Shared.DataService
 				}
 			}
 
-			IEnumerable<TicketObject> results = await query.FindAsync ();
-
-			return results;
+			return await query.FindAsync ();
 		}
 
 		public async Task<IEnumerable<TicketObject>> GetAllActiveEscalations(ViewQuerySelectionObject config, int age, bool includeDataAdmin = false, bool includeSupport = false)
@@ -322,9 +318,7 @@ namespace welleDex.Shared.DataService
 				}
 			}
 
-			IEnumerable<TicketObject> results = await query.FindAsync ();
-
-			return results;
+			return await query.FindAsync ();
 		}
 
 		public async Task<TicketObject> FindAlertForRecord(string issueCategory, string issueName, string recordId)

@@ -147,16 +147,16 @@ namespace welleDex.Shared.DataService
 
             if (config.FilterStartDate != null)
             {
-                var now = config.FilterStartDate.Value;
-                now = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0, DateTimeKind.Local);
-                searchFilter = searchFilter.WhereGreaterThanOrEqualTo("StartDateTime", now);
+                var startDate = config.FilterStartDate.Value;
+                startDate = new DateTime(startDate.Year, startDate.Month, startDate.Day, 0, 0, 0, DateTimeKind.Local);
+                searchFilter = searchFilter.WhereGreaterThanOrEqualTo("StartDateTime", startDate);
             }
 
             if (config.FilterEndDate != null)
             {
-                var now = config.FilterEndDate.Value;
-                now = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59, 999, DateTimeKind.Local);
-                searchFilter = searchFilter.WhereLessThanOrEqualTo("StartDateTime", now);
+                var endDate = config.FilterEndDate.Value;
+                endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 999, DateTimeKind.Local);
+                searchFilter = searchFilter.WhereLessThanOrEqualTo("StartDateTime", endDate);
             }
 
             if (config.Filters != null)
@@ -291,16 +291,16 @@ namespace welleDex.Shared.DataService
 
                 if (config.FilterStartDate != null)
                 {
-                    var now = config.FilterStartDate.Value;
-                    now = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0, DateTimeKind.Local);
-                    secondfilter = secondfilter.WhereGreaterThanOrEqualTo("StartDateTime", now);
+                    var startDate = config.FilterStartDate.Value;
+                    startDate = new DateTime(startDate.Year, startDate.Month, startDate.Day, 0, 0, 0, DateTimeKind.Local);
+                    secondfilter = secondfilter.WhereGreaterThanOrEqualTo("StartDateTime", startDate);
                 }
 
                 if (config.FilterEndDate != null)
                 {
-                    var now = config.FilterEndDate.Value;
-                    now = new DateTime(now.Year, now.Month, now.Day, 23, 59, 59, 999, DateTimeKind.Local);
-                    secondfilter = secondfilter.WhereLessThanOrEqualTo("StartDateTime", now);
+                    var endDate = config.FilterEndDate.Value;
+                    endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 999, DateTimeKind.Local);
+                    secondfilter = secondfilter.WhereLessThanOrEqualTo("StartDateTime", endDate);
                 }
 
                 if (config.Filters != null)
@@ -313,12 +313,10 @@ namespace welleDex.Shared.DataService
 
 
 
-                var finalFilter = ParseExtensions.Or(searchFilter, new List<ParseQuery<AttendanceRecordObject>>
+                searchFilter = ParseExtensions.Or(searchFilter, new List<ParseQuery<AttendanceRecordObject>>
                 {
                     secondfilter
                 });
-
-                searchFilter = finalFilter;
 
 
 
@@ -383,8 +381,7 @@ namespace welleDex.Shared.DataService
                 return new List<AttendanceRecordObject>();
 
 
-            var results = await query.FindAsync();
-            return results;
+            return await query.FindAsync();
         }
 
         public async Task<IEnumerable<AttendanceRecordObject>> GetAllRecordsForGroups(ViewQuerySelectionObject config)
@@ -412,8 +409,7 @@ namespace welleDex.Shared.DataService
             query = query.WhereMatchesQuery("Employee", empGroupQuery);
 
 
-            var results = await query.FindAsync();
-            return results;
+            return await query.FindAsync();
         }
 
         public async Task<IEnumerable<AttendanceRecordObject>> GetAllLeaveRecords(ViewQuerySelectionObject config)
@@ -425,8 +421,7 @@ namespace welleDex.Shared.DataService
             query = query.WhereContains("AttendanceType", "LEAVE");
 
 
-            var results = await query.FindAsync();
-            return results;
+            return await query.FindAsync();
         }
 
 
@@ -437,8 +432,7 @@ namespace welleDex.Shared.DataService
                 return new List<AttendanceRecordObject>();
 
 
-            var results = await query.FindAsync();
-            return results;
+            return await query.FindAsync();
         }
 
         public async Task<AttendanceRecordObject> GetRecordWithId(string recordId)
@@ -486,8 +480,7 @@ namespace welleDex.Shared.DataService
             query = query.Include("ClockingRecords.ClockedInBusinessUnit.BaseClientCompany");
             query = query.Include("ClockingRecords.BusinessUnit.BaseClientCompany");
 
-            var results = await query.GetAsync(recordId);
-            return results;
+            return await query.GetAsync(recordId);
         }
 
         public async Task<IEnumerable<AttendanceRecordObject>> GetAttendanceRecordsForClocking(string clockingId)
@@ -536,8 +529,7 @@ namespace welleDex.Shared.DataService
 
             query = query.WhereEqualTo("ClockingRecords", ParseObject.CreateWithoutData("ClockingRecords", clockingId));
 
-            var results = await query.FindAsync();
-            return results;
+            return await query.FindAsync();
         }
 
 
@@ -606,8 +598,7 @@ namespace welleDex.Shared.DataService
 
             query = query.Limit(10000);
 
-            var results = await query.FindAsync();
-            return results;
+            return await query.FindAsync();
         }
     }
 }

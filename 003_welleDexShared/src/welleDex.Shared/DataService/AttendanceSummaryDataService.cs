@@ -16,7 +16,7 @@ namespace welleDex.Shared.DataService
         {
             var attendanceSummaryList = new List<AttendanceSummaryObject>();
             var employeeService = new EmployeeDataService();
-            var attendanceData = new AttendanceRecordsDataService();
+            var attendanceService = new AttendanceRecordsDataService();
 
             //WE PULL BACK ALL EMPLOYEE'S EVEN THE INACTIVE ONES - THIS MEANS WE TAKE INTO ACCOUNT ALL CLOCKINGS IN THE SYSTEM WHICH MEANS WE DONT HAVE TO DO AN EMPLOYEE REF LOOKUP
             var employees = (await employeeService.GetAllEmployees(config: config, module: PermissionsModule.TimeSheets)).ToList();
@@ -34,7 +34,7 @@ namespace welleDex.Shared.DataService
                 //Lets make sure we ignore any clock in groups
                 config.FilterByGroups = null;
                 config.FilterByMustHaveGroups = null;
-                var allRecords = (await attendanceData.GetAllRecords(config: config)).ToList();
+                var allRecords = (await attendanceService.GetAllRecords(config: config)).ToList();
 
                 var groupedByBuAndWorkScheduleAndRatesCode = allRecords.GroupBy(p => new { p.BusinessUnitName, p.WorkScheduleName, p.RatesCodeName }).Select(grp => grp.ToList()).ToList();
 

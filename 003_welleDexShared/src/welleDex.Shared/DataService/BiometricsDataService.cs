@@ -17,7 +17,7 @@ namespace welleDex.Shared.DataService
         private readonly HttpClient _httpClient = new HttpClient
         {
             // 15 seconds timeout
-            Timeout = TimeSpan.FromSeconds(15)
+            Timeout = TimeSpan.FromSeconds(_downloadImageTimeoutInSeconds)
         };
         private const int _downloadImageTimeoutInSeconds = 15;
 
@@ -32,8 +32,7 @@ namespace welleDex.Shared.DataService
                 {
                     if (httpResponse.StatusCode == HttpStatusCode.OK)
                     {
-                        var byteArray = await httpResponse.Content.ReadAsByteArrayAsync();
-                        return byteArray;
+                        return await httpResponse.Content.ReadAsByteArrayAsync();
                     }
                     else
                     {
@@ -64,8 +63,7 @@ namespace welleDex.Shared.DataService
                         uriStr = uriStr.Replace("http:", "https:");
                     }
 
-                    var rightEyeFileByteArr = await DownloadFileAsync(uriStr);
-                    obj.RightEyeTemplateData = rightEyeFileByteArr;
+                    obj.RightEyeTemplateData = await DownloadFileAsync(uriStr);
                 }
 
                 if (obj.LeftEyeTemplate != null)
@@ -78,8 +76,7 @@ namespace welleDex.Shared.DataService
                         uriStr = uriStr.Replace("http:", "https:");
                     }
 
-                    var leftEyeFileByteArr = await DownloadFileAsync(uriStr);
-                    obj.LeftEyeTemplateData = leftEyeFileByteArr;
+                    obj.LeftEyeTemplateData = await DownloadFileAsync(uriStr);
 
                 }
                 return true;

@@ -162,14 +162,14 @@ namespace welleDex.Shared.DataService
 
             if (!user.IsSpecialUser)
             {
-                var filteredClients = user.BusinessUnitPermissions.Where(z => companies.Any(c => c.ObjectId == z.Company.ObjectId)).Select(s=>s.BusinessUnit).ToList();
+                var permittedBusinessUnits = user.BusinessUnitPermissions.Where(z => companies.Any(c => c.ObjectId == z.Company.ObjectId)).Select(s=>s.BusinessUnit).ToList();
 
-                if (filteredClients.Count > 0)
+                if (permittedBusinessUnits.Count > 0)
                 {
                     List<string> allowedBusinessUnits = new List<string>();
-                    foreach (var cp in filteredClients)
+                    foreach (var bu in permittedBusinessUnits)
                     {
-                        allowedBusinessUnits.Add(cp.ObjectId);
+                        allowedBusinessUnits.Add(bu.ObjectId);
                     }
 
 

@@ -56,14 +56,14 @@ namespace welleDex.Shared.DataService
 
                 if (config.FilterByBusinessUnits != null)
                 {
-                    var sortedBuList = config.FilterByBusinessUnits
+                    var filteredBuList = config.FilterByBusinessUnits
                         .Where(t2 => allowedBuList.Any(t1 => t2.ObjectId == t1.ObjectId))
                         .ToList();
 
-                    if (sortedBuList.Count > 0)
+                    if (filteredBuList.Count > 0)
                     {
-                        var sections = sortedBuList.Select(item => item.ObjectId).ToList();
-                        query = query.WhereContainedIn("BusinessUnit", sections);
+                        var buIdList = filteredBuList.Select(item => item.ObjectId).ToList();
+                        query = query.WhereContainedIn("BusinessUnit", buIdList);
                     }
                     else
                     {
@@ -74,8 +74,8 @@ namespace welleDex.Shared.DataService
                 {
                     if (allowedBuList.Count > 0)
                     {
-                        var sections = allowedBuList.Select(item => item.ObjectId).ToList();
-                        query = query.WhereContainedIn("BusinessUnit", sections);
+                        var buIdList = allowedBuList.Select(item => item.ObjectId).ToList();
+                        query = query.WhereContainedIn("BusinessUnit", buIdList);
                     }
                     else
                     {
@@ -87,8 +87,8 @@ namespace welleDex.Shared.DataService
             {
                 if (config.FilterByBusinessUnits != null)
                 {
-                    var sections = config.FilterByBusinessUnits.Select(item => item.ObjectId).ToList();
-                    query = query.WhereContainedIn("BusinessUnit", sections);
+                    var buIdList = config.FilterByBusinessUnits.Select(item => item.ObjectId).ToList();
+                    query = query.WhereContainedIn("BusinessUnit", buIdList);
                 }
             }
 
@@ -173,11 +173,11 @@ namespace welleDex.Shared.DataService
 
                 if (config.FilterByMustHaveGroups != null && config.FilterByMustHaveGroups.Count > 0)
                 {
-                    var objectIdsOnEmployee = new ParseQuery<EmployeeObject>();
-                    objectIdsOnEmployee = objectIdsOnEmployee.Include("Groups");
-                    objectIdsOnEmployee = objectIdsOnEmployee.WhereContainsAll("Groups", config.FilterByMustHaveGroups);
+                    var mustHaveGroupsQuery = new ParseQuery<EmployeeObject>();
+                    mustHaveGroupsQuery = mustHaveGroupsQuery.Include("Groups");
+                    mustHaveGroupsQuery = mustHaveGroupsQuery.WhereContainsAll("Groups", config.FilterByMustHaveGroups);
 
-                    employeeQuery = employeeQuery.WhereMatchesKeyInQuery("objectId", "objectId", objectIdsOnEmployee);
+                    employeeQuery = employeeQuery.WhereMatchesKeyInQuery("objectId", "objectId", mustHaveGroupsQuery);
                     query = query.WhereMatchesQuery("Employee", employeeQuery);
                 }
                 else
@@ -209,14 +209,14 @@ namespace welleDex.Shared.DataService
 
                 if (config.FilterByBusinessUnits != null)
                 {
-                    var sortedBuList = config.FilterByBusinessUnits
+                    var filteredBuList = config.FilterByBusinessUnits
                         .Where(t2 => allowedBuList.Any(t1 => t2.ObjectId == t1.ObjectId))
                         .ToList();
 
-                    if (sortedBuList != null && sortedBuList.Count > 0)
+                    if (filteredBuList != null && filteredBuList.Count > 0)
                     {
-                        var sections = sortedBuList.Select(item => item.ObjectId).ToList();
-                        allRecordsQuery = allRecordsQuery.WhereContainedIn("ClockedInBusinessUnit", sections);
+                        var buIdList = filteredBuList.Select(item => item.ObjectId).ToList();
+                        allRecordsQuery = allRecordsQuery.WhereContainedIn("ClockedInBusinessUnit", buIdList);
                     }
                     else
                     {
@@ -227,8 +227,8 @@ namespace welleDex.Shared.DataService
                 {
                     if (allowedBuList.Count > 0)
                     {
-                        var sections = allowedBuList.Select(item => item.ObjectId).ToList();
-                        allRecordsQuery = allRecordsQuery.WhereContainedIn("ClockedInBusinessUnit", sections);
+                        var buIdList = allowedBuList.Select(item => item.ObjectId).ToList();
+                        allRecordsQuery = allRecordsQuery.WhereContainedIn("ClockedInBusinessUnit", buIdList);
                     }
                     else
                     {

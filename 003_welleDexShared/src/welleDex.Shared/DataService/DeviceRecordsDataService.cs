@@ -89,8 +89,8 @@ namespace welleDex.Shared.DataService
                     if (config.FilterByBusinessUnits != null)
                     {
                         //this can only be the BU selected from the dropdown
-                        List<string> filterBUlList = config.FilterByBusinessUnits.Select(item => item.ObjectId).ToList();
-                        query = query.WhereContainedIn("BusinessUnit", filterBUlList);
+                        List<string> filterBuList = config.FilterByBusinessUnits.Select(item => item.ObjectId).ToList();
+                        query = query.WhereContainedIn("BusinessUnit", filterBuList);
                     }
 
                 }

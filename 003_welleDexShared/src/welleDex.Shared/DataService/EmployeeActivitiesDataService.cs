@@ -75,8 +75,8 @@ namespace welleDex.Shared.DataService
                 if (config.FilterByBusinessUnits != null)
                 {
                     //this can only be the BU selected from the dropdown
-                    List<string> filterBUlList = config.FilterByBusinessUnits.Select(item => item.ObjectId).ToList();
-                    query = query.WhereContainedIn("BusinessUnit", filterBUlList);
+                    List<string> filterBuList = config.FilterByBusinessUnits.Select(item => item.ObjectId).ToList();
+                    query = query.WhereContainedIn("BusinessUnit", filterBuList);
                 }
 
             }
@@ -138,14 +138,14 @@ namespace welleDex.Shared.DataService
             }
             if (config.FilterStartDate != null)
             {
-                var now = config.FilterStartDate.Value;
-                var startTime = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0, DateTimeKind.Local);
+                var startDate = config.FilterStartDate.Value;
+                var startTime = new DateTime(startDate.Year, startDate.Month, startDate.Day, 0, 0, 0, DateTimeKind.Local);
                 query = query.WhereGreaterThanOrEqualTo("StartDateTime", startTime);
             }
             if (config.FilterEndDate != null)
             {
-                var then = config.FilterEndDate.Value;
-                var endTime = new DateTime(then.Year, then.Month, then.Day, 23, 59, 59, 999, DateTimeKind.Local);
+                var endDate = config.FilterEndDate.Value;
+                var endTime = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 999, DateTimeKind.Local);
                 query = query.WhereLessThanOrEqualTo("StartDateTime", endTime);
             }
 
@@ -235,14 +235,14 @@ namespace welleDex.Shared.DataService
                 }
                 if (config.FilterStartDate != null)
                 {
-                    var now = config.FilterStartDate.Value;
-                    var startTime = new DateTime(now.Year, now.Month, now.Day, 0, 0, 0, DateTimeKind.Local);
+                    var startDate = config.FilterStartDate.Value;
+                    var startTime = new DateTime(startDate.Year, startDate.Month, startDate.Day, 0, 0, 0, DateTimeKind.Local);
                     query2 = query2.WhereGreaterThanOrEqualTo("StartDateTime", startTime);
                 }
                 if (config.FilterEndDate != null)
                 {
-                    var then = config.FilterEndDate.Value;
-                    var endTime = new DateTime(then.Year, then.Month, then.Day, 23, 59, 59, DateTimeKind.Local);
+                    var endDate = config.FilterEndDate.Value;
+                    var endTime = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, DateTimeKind.Local);
                     query2 = query2.WhereLessThanOrEqualTo("StartDateTime", endTime);
                 }
                 finalQuery = query.Or(new ParseQuery<EmployeeActivityObject>[] { query2 });

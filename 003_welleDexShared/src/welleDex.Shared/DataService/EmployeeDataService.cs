@@ -164,8 +164,8 @@ namespace welleDex.Shared.DataService
                     var myList = new System.Collections.ObjectModel.ObservableCollection<BusinessUnitObject>(config.FilterByBusinessUnits.Where(t2 => allowedBuList.Any(t1 => t2.ObjectId == t1.ObjectId)));
                     if (myList.Count > 0)
                     {
-                        List<string> numbersString = myList.Select(item => item.ObjectId).ToList();
-                        query = query.WhereContainedIn("BusinessUnit", numbersString);
+                        List<string> buIdList = myList.Select(item => item.ObjectId).ToList();
+                        query = query.WhereContainedIn("BusinessUnit", buIdList);
                     }
                     else
                     {
@@ -177,8 +177,8 @@ namespace welleDex.Shared.DataService
                 {
                     if (allowedBuList.Count > 0)
                     {
-                        List<string> numbersString = allowedBuList.Select(item => item.ObjectId).ToList();
-                        query = query.WhereContainedIn("BusinessUnit", numbersString);
+                        List<string> buIdList = allowedBuList.Select(item => item.ObjectId).ToList();
+                        query = query.WhereContainedIn("BusinessUnit", buIdList);
                     }
                     else
                     {
@@ -191,8 +191,8 @@ namespace welleDex.Shared.DataService
             {
 
                 if(config.FilterByBusinessUnits != null) {
-                    List<string> numbersString = config.FilterByBusinessUnits.Select(item => item.ObjectId).ToList();
-                    query = query.WhereContainedIn("BusinessUnit", numbersString);
+                    List<string> buIdList = config.FilterByBusinessUnits.Select(item => item.ObjectId).ToList();
+                    query = query.WhereContainedIn("BusinessUnit", buIdList);
                 }
             }
             
@@ -239,7 +239,7 @@ namespace welleDex.Shared.DataService
                     }
                     else
                     {
-                        query = query.WhereEqualTo(config.Filters[i].FieldName, (string)config.Filters[i].FieldValue);
+                        query = query.WhereEqualTo(config.Filters[i].FieldName, config.Filters[i].FieldValue);
                     }
                 }
             }
@@ -292,8 +292,8 @@ namespace welleDex.Shared.DataService
             if (query == null)
                 return new List<EmployeeObject>();
 
-            var gName = new string[] { "OWNER", "BU MANAGER", "MANAGER" };
-            query = query.WhereContainedIn("PositionType", gName);
+            var positionTypes = new string[] { "OWNER", "BU MANAGER", "MANAGER" };
+            query = query.WhereContainedIn("PositionType", positionTypes);
 
             return await query.FindAsync();
         }

@@ -76,7 +76,7 @@ namespace welleDex.Shared.DataService
                     }
                     else
                     {
-                        query = query.WhereEqualTo(config.Filters[i].FieldName, (string)config.Filters[i].FieldValue);
+                        query = query.WhereEqualTo(config.Filters[i].FieldName, config.Filters[i].FieldValue);
                     }
                 }
             }

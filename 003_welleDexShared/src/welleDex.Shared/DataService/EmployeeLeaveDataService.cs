@@ -61,8 +61,8 @@ namespace welleDex.Shared.DataService
 
                     if (buFiltered.Count > 0)
                     {
-                        var buValue = buFiltered.Select(item => item.ObjectId).ToList();
-                        query = query.WhereContainedIn("BusinessUnit", buValue);
+                        var buIdList = buFiltered.Select(item => item.ObjectId).ToList();
+                        query = query.WhereContainedIn("BusinessUnit", buIdList);
                     }
                     else
                     {
@@ -72,8 +72,8 @@ namespace welleDex.Shared.DataService
                 // Filter by Allowed Business Units
                 else if (allowedBuList.Count > 0)
                 {
-                    var buValue = allowedBuList.Select(item => item.ObjectId).ToList();
-                    query = query.WhereContainedIn("BusinessUnit", buValue);
+                    var buIdList = allowedBuList.Select(item => item.ObjectId).ToList();
+                    query = query.WhereContainedIn("BusinessUnit", buIdList);
                 }
                 else
                 {
@@ -85,8 +85,8 @@ namespace welleDex.Shared.DataService
                 // Filter by Selected Business Units - Special Key Required
                 if (config.FilterByBusinessUnits != null)
                 {
-                    var buValue = config.FilterByBusinessUnits.Select(item => item.ObjectId).ToList();
-                    query = query.WhereContainedIn("BusinessUnit", buValue);
+                    var buIdList = config.FilterByBusinessUnits.Select(item => item.ObjectId).ToList();
+                    query = query.WhereContainedIn("BusinessUnit", buIdList);
                 }
             }
             
@@ -97,8 +97,8 @@ namespace welleDex.Shared.DataService
 
             if (config.FilterByEmployees != null)
             {
-                var epValue = config.FilterByEmployees.Select(item => item.ObjectId).ToList();
-                query = query.WhereContainedIn("Employee", epValue);
+                var employeeIdList = config.FilterByEmployees.Select(item => item.ObjectId).ToList();
+                query = query.WhereContainedIn("Employee", employeeIdList);
             }
 
             if (config.SortField != "")
@@ -125,37 +125,36 @@ namespace welleDex.Shared.DataService
             {
                 DateTime time = DateTime.Now;
                 DateTime today = new DateTime(time.Year, time.Month, time.Day, 0, 0, 0);
-                DateTime stime = new DateTime(time.Year, time.Month, 1, 0, 0, 0);
-                var dth = new List<DateTime>();
-                for (DateTime dt = stime; dt <= today; dt = dt.AddDays(1))
+                DateTime startOfMonth = new DateTime(time.Year, time.Month, 1, 0, 0, 0);
+                var leaveDates = new List<DateTime>();
+                for (DateTime dt = startOfMonth; dt <= today; dt = dt.AddDays(1))
                 {
-                    dth.Add(dt);
+                    leaveDates.Add(dt);
                 }
-                query = query.WhereContainedIn("LeaveDates", dth);
+                query = query.WhereContainedIn("LeaveDates", leaveDates);
             }
 
             if (config.FilterToday)
             {
                 DateTime time = DateTime.Now;
                 DateTime today = new DateTime(time.Year, time.Month, time.Day, 0, 0, 0);
-                var dth = new List<DateTime>();
-                var dtt = today;
-                dth.Add(dtt);
+                var leaveDates = new List<DateTime>();
+                leaveDates.Add(today);
 
-                query = query.WhereContainedIn("LeaveDates", dth);
+                query = query.WhereContainedIn("LeaveDates", leaveDates);
             }
 
             if (config.FilterDays > 0)
             {
                 DateTime time = DateTime.Now;
                 DateTime today = new DateTime(time.Year, time.Month, time.Day, 0, 0, 0);
-                var dth = new List<DateTime>();
+                var leaveDates = new List<DateTime>();
                 for (DateTime dt = today.AddDays(-config.FilterDays); dt <= today; dt = dt.AddDays(1))
                 {
-                    dth.Add(dt);
+                    leaveDates.Add(dt);
                 }
 
-                query = query.WhereContainedIn("LeaveDates", dth);
+                query = query.WhereContainedIn("LeaveDates", leaveDates);
             }
 
             if (config.FilterStartDate != null)
@@ -183,11 +182,11 @@ namespace welleDex.Shared.DataService
                 if (config.FilterByMustHaveGroups != null && config.FilterByMustHaveGroups.Count > 0)
                 {
                     // Filter further
-                    var empmh = new ParseQuery<EmployeeObject>();
-                    empmh = empmh.Include("Groups");
-                    empmh = empmh.WhereContainsAll("Groups", config.FilterByMustHaveGroups);
+                    var mustHaveGroupsQuery = new ParseQuery<EmployeeObject>();
+                    mustHaveGroupsQuery = mustHaveGroupsQuery.Include("Groups");
+                    mustHaveGroupsQuery = mustHaveGroupsQuery.WhereContainsAll("Groups", config.FilterByMustHaveGroups);
 
-                    emp = emp.WhereMatchesKeyInQuery("objectId", "objectId", empmh);
+                    emp = emp.WhereMatchesKeyInQuery("objectId", "objectId", mustHaveGroupsQuery);
 
                     query = query.WhereMatchesQuery("Employee", emp);
                 }

@@ -63,8 +63,8 @@ namespace welleDex.Shared.DataService
 
                     if (buFiltered.Count > 0)
                     {
-                        var buValue = buFiltered.Select(item => item.ObjectId).ToList();
-                        query = query.WhereContainedIn("BusinessUnit", buValue);
+                        var buIdList = buFiltered.Select(item => item.ObjectId).ToList();
+                        query = query.WhereContainedIn("BusinessUnit", buIdList);
                     }
                     else
                     {
@@ -74,8 +74,8 @@ namespace welleDex.Shared.DataService
                 // Filter by Allowed Business Units
                 else if (UserAccess.Instance.AllowedBusinessUnits != null)
                 {
-                    var buValue = UserAccess.Instance.AllowedBusinessUnits.Select(item => item.ObjectId).ToList();
-                    query = query.WhereContainedIn("BusinessUnit", buValue);
+                    var buIdList = UserAccess.Instance.AllowedBusinessUnits.Select(item => item.ObjectId).ToList();
+                    query = query.WhereContainedIn("BusinessUnit", buIdList);
                 }
                 else
                 {
@@ -87,8 +87,8 @@ namespace welleDex.Shared.DataService
                 // Filter by Selected Business Units - Special Key Required
                 if (config.FilterByBusinessUnits != null)
                 {
-                    var buValue = config.FilterByBusinessUnits.Select(item => item.ObjectId).ToList();
-                    query = query.WhereContainedIn("BusinessUnit", buValue);
+                    var buIdList = config.FilterByBusinessUnits.Select(item => item.ObjectId).ToList();
+                    query = query.WhereContainedIn("BusinessUnit", buIdList);
                 }
             }
 
@@ -99,8 +99,8 @@ namespace welleDex.Shared.DataService
 
             if (config.FilterByEmployees != null)
             {
-                var epValue = config.FilterByEmployees.Select(item => item.ObjectId).ToList();
-                query = query.WhereContainedIn("Employee", epValue);
+                var employeeIdList = config.FilterByEmployees.Select(item => item.ObjectId).ToList();
+                query = query.WhereContainedIn("Employee", employeeIdList);
             }
 
             if (config.SortField != "")

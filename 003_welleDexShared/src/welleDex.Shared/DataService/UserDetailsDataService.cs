@@ -126,7 +126,7 @@ namespace welleDex.Shared.DataService
             query = query.Include("Notifications.ActionOnCompany");
             query = query.Include("Notifications.ActionOnUser");
 
-            return await query.FirstAsync() as UserDetailsObject;
+            return await query.FirstAsync();
         }
 
         public async Task<UserDetailsObject> GetUserDetailsWithId(string objId)
@@ -159,7 +159,7 @@ namespace welleDex.Shared.DataService
         {
             try
             {
-                ParseUser user = await ParseUser.LogInAsync(username, password);
+                await ParseUser.LogInAsync(username, password);
             }
             catch (Exception)
             {
@@ -205,7 +205,7 @@ namespace welleDex.Shared.DataService
             query = query.Include("Notifications.ActionOnCompany");
             query = query.Include("Notifications.ActionOnUser");
 
-            return await query.FirstAsync() as UserDetailsObject;
+            return await query.FirstAsync();
         }
 
         public async Task<UserDetailsObject> GetUserDetailsForTelegramNumber(string telegramNumber)
@@ -231,7 +231,7 @@ namespace welleDex.Shared.DataService
             query = query.Include("Notifications.ActionOnCompany");
             query = query.Include("Notifications.ActionOnUser");
 
-            return await query.FirstAsync() as UserDetailsObject;
+            return await query.FirstAsync();
         }
     }
 }

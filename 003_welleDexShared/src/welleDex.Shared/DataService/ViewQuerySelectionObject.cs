@@ -518,8 +518,8 @@ namespace welleDex.Shared.DataService
                                 retval = sortedItems[i].Name;
                             else
                             {
-                                GroupsObject bu = sortedItems[i];
-                                retval = retval + ", " + bu.Name;
+                                GroupsObject group = sortedItems[i];
+                                retval = retval + ", " + group.Name;
                             }
                         }
 
@@ -551,13 +551,13 @@ namespace welleDex.Shared.DataService
                         {
                             if (i == 0)
                             {
-                                GroupsObject bu = sortedItems[i];
-                                retval += bu.Name;
+                                GroupsObject group = sortedItems[i];
+                                retval += group.Name;
                             }
                             else
                             {
-                                GroupsObject bu = sortedItems[i];
-                                retval = retval + ", " + bu.Name;
+                                GroupsObject group = sortedItems[i];
+                                retval = retval + ", " + group.Name;
                             }
                         }
                     }
@@ -584,13 +584,13 @@ namespace welleDex.Shared.DataService
                         {
                             if (i == 0)
                             {
-                                GroupsObject bu = sortedItems[i];
-                                retval += bu.Name;
+                                GroupsObject group = sortedItems[i];
+                                retval += group.Name;
                             }
                             else
                             {
-                                GroupsObject bu = sortedItems[i];
-                                retval = retval + ", " + bu.Name;
+                                GroupsObject group = sortedItems[i];
+                                retval = retval + ", " + group.Name;
                             }
                         }
                     }
